@@ -4,7 +4,7 @@ using System.Text;
 using System.Drawing;
 using MelmeZo;
 using MelmeZo.Controls;
-using MelmeZo.Message;
+using static MelmeZo.Message;
 using MelmeZo.Forms;
 
 #pragma warning disable 0169

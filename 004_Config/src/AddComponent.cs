@@ -5,7 +5,7 @@ using System.Windows.Forms;
 using MelmeZo.Controls;
 using MelmeZo.Forms;
 using MelmeZo.Interfaces;
-using MelmeZo.Message;
+using static MelmeZo.Message;
 using MelmeZo;
 using System.Drawing;
 

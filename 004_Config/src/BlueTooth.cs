@@ -6,9 +6,9 @@ using System.Drawing;
 
 using MelmeZo;
 using MelmeZo.Forms;
-using MelmeZo.Message;
+using static MelmeZo.Message;
 using MelmeZo.Controls;
-using MelmeZo.Menu;
+using static MelmeZo.Menu;
 using MelmeZo.Network;
 
 #endregion

@@ -3,9 +3,9 @@ using System.IO;
 
 using MelmeZo;
 using MelmeZo.Forms;
-using MelmeZo.Message;
+using static MelmeZo.Message;
 using MelmeZo.Controls;
-using MelmeZo.Menu;
+using static MelmeZo.Menu;
 
 namespace Config
 {

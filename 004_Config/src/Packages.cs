@@ -5,7 +5,7 @@ using System.Drawing;
 using System.Data;
 using System.Windows.Forms;
 using MelmeZo.Controls;
-using MelmeZo.Menu;
+using static MelmeZo.Menu;
 using MelmeZo.Forms;
 using MenuItem = MelmeZo.Menu.MenuItem;
 

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using MelmeZo.Controls;
 using MelmeZo.Forms;
-using MelmeZo.Message;
+using static MelmeZo.Message;
 using MelmeZo;
 using System.Drawing;
 

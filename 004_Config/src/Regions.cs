@@ -6,8 +6,8 @@ using System.Drawing;
 
 using MelmeZo;
 using MelmeZo.Controls;
-using MelmeZo.Message;
-using MelmeZo.Menu;
+using static MelmeZo.Message;
+using static MelmeZo.Menu;
 using MelmeZo.Forms;
 
 #endregion

@@ -7,7 +7,7 @@ using System.IO;
 using MelmeZo;
 using MelmeZo.Controls;
 using MelmeZo.Forms;
-using MelmeZo.Menu;
+using static MelmeZo.Menu;
 
 #endregion
 

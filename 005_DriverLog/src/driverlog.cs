@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using MelmeZo;
-using MelmeZo.Message;
+using static MelmeZo.Message;
 using MelmeZo.Controls;
 using MelmeZo.Forms;
 using System.Xml.Serialization;

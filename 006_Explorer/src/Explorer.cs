@@ -2,7 +2,7 @@ using System;
 using System.Text;
 using MelmeZo.Forms;
 using MelmeZo.Controls;
-using MelmeZo.Message;
+using static MelmeZo.Message;
 using MelmeZo.Communication;
 using MelmeZo.Config;
 

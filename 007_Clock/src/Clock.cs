@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using MelmeZo.Forms;
-using MelmeZo.Message;
+using static MelmeZo.Message;
 
 namespace Clock {
     public partial class Clock : MelmeZo.Forms.Component {

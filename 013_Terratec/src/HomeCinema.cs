@@ -9,7 +9,7 @@ using System.Windows.Forms;
 using System.Xml;
 using MelmeZo.Config;
 using MelmeZo.Forms;
-using MelmeZo.Message;
+using static MelmeZo.Message;
 
 namespace Terratec
 {

@@ -3,7 +3,7 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using MelmeZo;
-using MelmeZo.Message;
+using static MelmeZo.Message;
 using MelmeZo.Interfaces;
 
 namespace Controls

@@ -6,7 +6,7 @@ using System.Drawing;
 namespace Controls
 {
   using MelmeZo;
-  using MelmeZo.Menu;
+  using static MelmeZo.Menu;
   using MelmeZo.Settings;
   using System.ComponentModel;
 

@@ -5,7 +5,7 @@ using System.Windows.Forms;
 
 using MelmeZo;
 using MelmeZo.Controls;
-using MelmeZo.Message;
+using static MelmeZo.Message;
 
 namespace PrireVia
 {

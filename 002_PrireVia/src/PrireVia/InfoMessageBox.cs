@@ -4,7 +4,7 @@ using System.Windows.Forms;
 
 using MelmeZo;
 using MelmeZo.Controls;
-using MelmeZo.Message;
+using static MelmeZo.Message;
 
 namespace PrireVia
 {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using MelmeZo;
 using MelmeZo.Controls;
-using MelmeZo.Message;
+using static MelmeZo.Message;
 using System.Drawing;
 
 using MelmeZo.Config;

@@ -4,7 +4,7 @@ using System.Runtime;
 using System.Windows.Forms;
 using MelmeZo.Forms;
 using MelmeZo.Interfaces;
-using MelmeZo.Message;
+using static MelmeZo.Message;
 using MelmeZo;
 
 namespace Clock

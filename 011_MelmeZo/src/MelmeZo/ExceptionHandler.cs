@@ -205,7 +205,7 @@ namespace MelmeZo
             {
                 // The timer is stopped first so no further tick runs while the forms are closing.
                 tmrRestart.Stop();
-                Environment.ExitCode = 0;
+                System.Environment.ExitCode = 0;
                 Runtime.Form.Close();
                 Close();
                 GC.Collect();

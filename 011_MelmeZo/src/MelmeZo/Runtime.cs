@@ -248,7 +248,7 @@ namespace MelmeZo {
 				NoExceptions=Environment.Commands.IsSet("noerrorhandling");
 				useCursor = Environment.Commands.IsSet("cursor");
 
-				if (Environment.Commands.IsSet("help")) MessageBox.Show("Current MelmeZo version ist optimized for BMW. Touchscreen and other interfaces coming soon.\n\nTo use MelmeZo, use mouse or keyboard:\nSelect: Left mouse/Enter button\nContext menu: Right mouse/Menu button\nScroll in list: Mousewheel/Cursor-Up-Down","MelmeZo",MessageBoxButtons.OK,MessageBoxIcon.Information);
+				if (Environment.Commands.IsSet("help")) System.Windows.Forms.MessageBox.Show("Current MelmeZo version ist optimized for BMW. Touchscreen and other interfaces coming soon.\n\nTo use MelmeZo, use mouse or keyboard:\nSelect: Left mouse/Enter button\nContext menu: Right mouse/Menu button\nScroll in list: Mousewheel/Cursor-Up-Down","MelmeZo",MessageBoxButtons.OK,MessageBoxIcon.Information);
 				
 				#region Set window-size&position
 				// The long names are checked after the short ones, so "width=800" wins over

@@ -18,7 +18,7 @@ namespace MelmeZo
     /// The skin class is the main representation of a skin including the general appearance informations.
     /// This class is also the base class for the DefaultSkin.
     /// </summary>
-    public class Skin : UserControl, System.ComponentModel.ISupportInitialize
+    public class Skin : System.Windows.Forms.UserControl, System.ComponentModel.ISupportInitialize
     {
         #region SkinInfo
 
@@ -595,7 +595,7 @@ namespace MelmeZo
                 if (dic == null)
                 {
                     dic = new Dictionary<string, Skin.Region>();
-                    foreach (Control c in Controls)
+                    foreach (System.Windows.Forms.Control c in Controls)
                     {
                         if (c is Skin.Region)
                         {
@@ -696,7 +696,7 @@ namespace MelmeZo
         /// </summary>
         /// <param name="obj"></param>
         /// <returns></returns>
-        public virtual Type GetControlType(Control obj)
+        public virtual Type GetControlType(System.Windows.Forms.Control obj)
         {
             // Matches on the simple type name only, so any control class called e.g. "Button" maps
             // to MelmeZo.Controls.Button whatever its namespace.
@@ -963,7 +963,7 @@ namespace MelmeZo
         /// </summary>
         [System.ComponentModel.Browsable(false)]
         [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
-        public class Region : UserControl
+        public class Region : System.Windows.Forms.UserControl
         {
             /// <summary>
             /// Gets all available components for MelmeZo.

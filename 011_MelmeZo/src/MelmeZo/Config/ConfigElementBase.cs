@@ -316,7 +316,7 @@ namespace MelmeZo.Config
 			else if (this.GetType() == typeof(ImageConfigElement))
 			{
 				ImageConfigElement cfg = (ImageConfigElement)this;
-				string tFileName = Forms.OpenFileDialog.Show("*.bmp;*.png;*.jpg;*.jpeg;*.tif;*.gif", "", Environment.GetFolderPath(Environment.SpecialFolder.MyPictures));
+				string tFileName = Forms.OpenFileDialog.Show("*.bmp;*.png;*.jpg;*.jpeg;*.tif;*.gif", "", System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyPictures));
 				// If loading throws, the exception is swallowed and the previous image stays.
 				try
 				{

@@ -198,8 +198,8 @@ namespace MelmeZo.Controls
             try {
                 // The base is the parent of the music folder, so "/home/user/Music" gives
                 // "/home/user".
-                string baseDirectory = System.IO.Path.GetDirectoryName( Environment.GetFolderPath(
-                    Environment.SpecialFolder.MyMusic ) );
+                string baseDirectory = System.IO.Path.GetDirectoryName( System.Environment.GetFolderPath(
+                    System.Environment.SpecialFolder.MyMusic ) );
                 string oldDir = baseDirectory;
 
                 // Null empties the list and raises DirectoryChanged without navigating.
@@ -235,17 +235,17 @@ namespace MelmeZo.Controls
                 // Documents, Music, Pictures, Videos.
                 if( tDir == baseDirectory ) {
                     objs.Add( "Music", new Element(
-                        new System.IO.DirectoryInfo( Environment.GetFolderPath(
-                            Environment.SpecialFolder.MyMusic ) ), "Music" ) );
+                        new System.IO.DirectoryInfo( System.Environment.GetFolderPath(
+                            System.Environment.SpecialFolder.MyMusic ) ), "Music" ) );
                     objs.Add( "Videos", new Element(
-                        new System.IO.DirectoryInfo( Environment.GetFolderPath(
-                            Environment.SpecialFolder.MyVideos ) ), "Videos" ) );
+                        new System.IO.DirectoryInfo( System.Environment.GetFolderPath(
+                            System.Environment.SpecialFolder.MyVideos ) ), "Videos" ) );
                     objs.Add( "Pictures", new Element(
-                        new System.IO.DirectoryInfo( Environment.GetFolderPath(
-                            Environment.SpecialFolder.MyPictures ) ), "Pictures" ) );
+                        new System.IO.DirectoryInfo( System.Environment.GetFolderPath(
+                            System.Environment.SpecialFolder.MyPictures ) ), "Pictures" ) );
                     objs.Add( "Documents", new Element(
-                        new System.IO.DirectoryInfo( Environment.GetFolderPath(
-                            Environment.SpecialFolder.MyDocuments ) ), "Documents" ) );
+                        new System.IO.DirectoryInfo( System.Environment.GetFolderPath(
+                            System.Environment.SpecialFolder.MyDocuments ) ), "Documents" ) );
                 } else {
 
                     if( System.IO.Directory.Exists( tDir ) ) {

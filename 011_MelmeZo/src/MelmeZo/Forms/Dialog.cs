@@ -175,6 +175,15 @@ namespace MelmeZo.Forms
             return false;
         }
 
+        /// <summary>
+        /// Creates the skin's dialog of the given kind, or the fallback type when the skin has none.
+        /// </summary>
+        internal static Dialog Create(FormType type, Type fallback)
+        {
+            Type t = Skin.Current.GetFormType(type);
+            return (Dialog)Activator.CreateInstance(t != null ? t : fallback);
+        }
+
         protected override void OnMouseClick(MouseEventArgs e)
         {
             // A right click is posted as a player message as well as handled normally.

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
-using MelmeZo.Message;
-using MelmeZo.Audio;
+using static MelmeZo.Message;
 
 namespace MelmeZo.Media
 {
