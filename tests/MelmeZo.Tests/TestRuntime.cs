@@ -39,6 +39,13 @@ internal static class TestRuntime
 		{
 			if (mForm != null) return;
 			System.Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Home);
+			// The tests reference the add-ins without a copy, so their types are the ones the
+			// program loads from out/.
+			AppDomain.CurrentDomain.AssemblyResolve += (s, a) =>
+			{
+				string[] files = Directory.GetFiles(Out, new AssemblyName(a.Name).Name + ".dll", SearchOption.AllDirectories);
+				return files.Length > 0 ? Assembly.LoadFile(files[0]) : null;
+			};
 			ManualResetEvent ready = new ManualResetEvent(false);
 			Exception error = null;
 			Thread ui = new Thread(() =>

@@ -7,7 +7,7 @@ namespace MelmeZo
 	/// <summary>
 	/// The program's environment: its log, its command line and the system's removable media.
 	/// </summary>
-	public static class Environment
+	public static partial class Environment
 	{
 		private static readonly object mLogLock = new object();
 
