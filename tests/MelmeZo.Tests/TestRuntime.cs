@@ -20,9 +20,21 @@ internal static class TestRuntime
 	public static readonly string Home = Path.Combine(Path.GetTempPath(), "melmezo-tests-" + Process.GetCurrentProcess().Id);
 	static frmMain mForm;
 
+	static TestRuntime()
+	{
+		// The tests reference the add-ins without a copy, so their types are the ones the program
+		// loads from out/. A test class that uses them calls Boot in its constructor, before its
+		// methods are compiled.
+		AppDomain.CurrentDomain.AssemblyResolve += (s, a) =>
+		{
+			string[] files = Directory.GetFiles(Out, new AssemblyName(a.Name).Name + ".dll", SearchOption.AllDirectories);
+			return files.Length > 0 ? Assembly.LoadFile(files[0]) : null;
+		};
+	}
+
 	public static frmMain Form
 	{
-		get { Start(); return mForm; }
+		get { Boot(); return mForm; }
 	}
 
 	/// <summary>
@@ -33,19 +45,12 @@ internal static class TestRuntime
 		get { return Path.Combine(Home, "melmezo"); }
 	}
 
-	static void Start()
+	public static void Boot()
 	{
 		lock (typeof(TestRuntime))
 		{
 			if (mForm != null) return;
 			System.Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Home);
-			// The tests reference the add-ins without a copy, so their types are the ones the
-			// program loads from out/.
-			AppDomain.CurrentDomain.AssemblyResolve += (s, a) =>
-			{
-				string[] files = Directory.GetFiles(Out, new AssemblyName(a.Name).Name + ".dll", SearchOption.AllDirectories);
-				return files.Length > 0 ? Assembly.LoadFile(files[0]) : null;
-			};
 			ManualResetEvent ready = new ManualResetEvent(false);
 			Exception error = null;
 			Thread ui = new Thread(() =>
