@@ -44,6 +44,7 @@ namespace MelmeZo
 			this.WindowState = FormWindowState.Normal;
 			this.Opacity = 1;
 			this.Show();
+			Environment.Log("Started " + this.Bounds);
 		}
 
 		protected override void OnFormClosed(FormClosedEventArgs e)
