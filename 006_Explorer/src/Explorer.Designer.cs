@@ -79,7 +79,7 @@ namespace Explorer
             // 
             this.pnlTab.Background = global::Explorer.Properties.Resources.nav_left_green;
             this.pnlTab.BackgroundImageLayout = System.Windows.Forms.ImageLayout.None;
-            this.pnlMain.SetDocking(this.pnlTab, MelmeZo.Controls.Panel.DOCK.RIGHT);
+            this.pnlMain.SetDocking(this.pnlTab, MelmeZo.Controls.Panel.DOCK.Right);
             this.pnlMain.SetFaktor(this.pnlTab, 0.08);
             this.pnlTab.Location = new System.Drawing.Point(771, 0);
             this.pnlTab.Name = "pnlTab";
@@ -138,11 +138,11 @@ namespace Explorer
             // 
             // Explorer
             // 
-            stringConfigElement1.Editor = MelmeZo.Config.Editor.TYP.Directory;
+            stringConfigElement1.Editor = MelmeZo.Config.Editor.TYP.DIR;
             stringConfigElement1.Key = "Dir1";
             stringConfigElement1.Name = "Dir1";
             stringConfigElement1.SearchPattern = "";
-            stringConfigElement2.Editor = MelmeZo.Config.Editor.TYP.Directory;
+            stringConfigElement2.Editor = MelmeZo.Config.Editor.TYP.DIR;
             stringConfigElement2.Key = "Dir2";
             stringConfigElement2.Name = "Dir2";
             stringConfigElement2.SearchPattern = "";

@@ -3,7 +3,6 @@ using System.Text;
 using MelmeZo.Forms;
 using MelmeZo.Controls;
 using static MelmeZo.Message;
-using MelmeZo.Communication;
 using MelmeZo.Config;
 
 namespace Explorer
@@ -477,7 +476,7 @@ namespace Explorer
         {
             // Each case label must match a string passed to Show exactly. Any other result does
             // nothing.
-            switch (ContextMenu.Show("Change tab", "Delete", "Rename", "Create directory", "Copy", "Move", "Exit"))
+            switch (MelmeZo.Forms.ContextMenu.Show("Change tab", "Delete", "Rename", "Create directory", "Copy", "Move", "Exit"))
             {
                 case "Change tab":
                     _ChangeTab();

@@ -65,17 +65,17 @@ namespace Clock {
                     for (Int32 i = 1900; i <= 2100; i++) {
                         myItems.Add(i.ToString());
                     }
-                    String myYear = ContextMenu.Show(myItems.ToArray(), myNow.Year.ToString());
+                    String myYear = MelmeZo.Forms.ContextMenu.Show(myItems.ToArray(), myNow.Year.ToString());
                     myItems.Clear();
                     for (Int32 i = 1; i <= 12; i++) {
                         myItems.Add(i.ToString());
                     }
-                    String myMonth = ContextMenu.Show(myItems.ToArray(), myNow.Month.ToString());
+                    String myMonth = MelmeZo.Forms.ContextMenu.Show(myItems.ToArray(), myNow.Month.ToString());
                     myItems.Clear();
                     for (Int32 i = 1; i <= 31; i++) {
                         myItems.Add(i.ToString());
                     }
-                    String myDay = ContextMenu.Show(myItems.ToArray(), myNow.Day.ToString());
+                    String myDay = MelmeZo.Forms.ContextMenu.Show(myItems.ToArray(), myNow.Day.ToString());
                     // Adding differences rather than building a new DateTime carries over the
                     // hour, minute and second. The steps run as year, then month, then day: from
                     // 15 Mar 2020, picking 2021/5/20 gives 15 Mar 2021, then 15 May 2021, then 20
@@ -91,12 +91,12 @@ namespace Clock {
                         for (Int32 i = 0; i < 24; i++) {
                             myItems.Add(i.ToString());
                         }
-                        String myHours = ContextMenu.Show(myItems.ToArray(), myNow.Hour.ToString());
+                        String myHours = MelmeZo.Forms.ContextMenu.Show(myItems.ToArray(), myNow.Hour.ToString());
                         myItems.Clear();
                         for (Int32 i = 0; i < 60; i++) {
                             myItems.Add(i.ToString());
                         }
-                        String myMinutes = ContextMenu.Show(myItems.ToArray(), myNow.Minute.ToString());
+                        String myMinutes = MelmeZo.Forms.ContextMenu.Show(myItems.ToArray(), myNow.Minute.ToString());
                         // Same difference approach; the seconds survive here but are zeroed when
                         // the clock is written.
                         myNow = myNow.AddHours(Convert.ToInt32(myHours) - myNow.Hour);

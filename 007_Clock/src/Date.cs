@@ -23,7 +23,7 @@ namespace Clock {
             myClient.Inflate(0, -4);
             // Uses the current culture's short date pattern, so the order of day and month follows
             // the system settings.
-            e.Graphics.DrawString(DateTime.Now.ToShortDateString(), MelmeZo.Skin.Current.ScaledFont(MelmeZo.Skin.FontStyle.NORMAL_REGULAR, myClient), new SolidBrush(MelmeZo.Skin.Current.Color[MelmeZo.Skin.ColorTyp.TEXT]), this.ClientRectangle, format);
+            e.Graphics.DrawString(DateTime.Now.ToShortDateString(), MelmeZo.Skin.Current.ScaledFont(MelmeZo.Skin.FontStyle.Normal, myClient), new SolidBrush(MelmeZo.Skin.Current.Color[MelmeZo.Skin.ColorTyp.Text]), this.ClientRectangle, format);
         }
     }
 }

@@ -20,9 +20,9 @@ namespace Clock {
             // Shrinks the height by 8 pixels, 4 at the top and 4 at the bottom, only to size the
             // font: a 40 px control gets text sized for 32 px.
             myClient.Inflate(0, -4);
-            Font myFont = MelmeZo.Skin.Current.ScaledFont(MelmeZo.Skin.FontStyle.NORMAL_REGULAR, myClient);
+            Font myFont = MelmeZo.Skin.Current.ScaledFont(MelmeZo.Skin.FontStyle.Normal, myClient);
             // The text is still drawn in the full ClientRectangle, not the shrunk one.
-            e.Graphics.DrawString(DateTime.Now.ToShortTimeString(), MelmeZo.Skin.Current.ScaledFont(MelmeZo.Skin.FontStyle.NORMAL_REGULAR, myClient), new SolidBrush(MelmeZo.Skin.Current.Color[MelmeZo.Skin.ColorTyp.TEXT]), this.ClientRectangle, format);
+            e.Graphics.DrawString(DateTime.Now.ToShortTimeString(), MelmeZo.Skin.Current.ScaledFont(MelmeZo.Skin.FontStyle.Normal, myClient), new SolidBrush(MelmeZo.Skin.Current.Color[MelmeZo.Skin.ColorTyp.Text]), this.ClientRectangle, format);
         }
     }
 }
