@@ -7,7 +7,6 @@ namespace Controls
 {
   using MelmeZo;
   using static MelmeZo.Menu;
-  using MelmeZo.Settings;
   using System.ComponentModel;
 
   [DefaultEvent("Click"), DefaultProperty("Items")]
@@ -234,7 +233,7 @@ namespace Controls
 
           // Both branches fill the box and draw the top edge in AntiqueWhite and the other three
           // edges in gray. The Unix branch ends its lines one pixel shorter.
-          if (Environment.OSVersion.Platform == PlatformID.Unix)
+          if (System.Environment.OSVersion.Platform == PlatformID.Unix)
           {
             e.Graphics.FillRectangle(new SolidBrush(Skin.Current.Color[Skin.ColorTyp.BACK]), rc);
             e.Graphics.DrawLine(dark, rc.Left-2,rc.Top-1, rc.Right+1,rc.Top-1);

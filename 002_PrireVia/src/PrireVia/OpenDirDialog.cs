@@ -47,7 +47,7 @@ namespace PrireVia
             if (msg.Msg == MelmeZo.Message.MESSAGES.SELECT_BUTTON)
             {
                 // Any answer other than "Cancel" confirms the selection.
-                if (ContextMenu.Show(null, new object[] { "Cancel", "Select" }) == "Cancel")
+                if (MelmeZo.Forms.ContextMenu.Show(null, new object[] { "Cancel", "Select" }) == "Cancel")
                 {
                     this.DialogResult = DialogResult.Cancel;
                 }

@@ -207,7 +207,7 @@ namespace PrireVia
             {
                 case MelmeZo.Controls.ControlType.Button:
                     return typeof(Controls.Button);
-                case MelmeZo.Controls.ControlType.DirectoryBox:
+                case MelmeZo.Controls.ControlType.DirListBox:
                     // DirectoryBox uses the library's own list box. Unlisted control types fall
                     // back to the base skin.
                     return typeof(MelmeZo.Controls.DirListBox);
@@ -235,15 +235,15 @@ namespace PrireVia
                 case MelmeZo.Forms.FormType.FontDialog:
                     return typeof(FontDialog);
                 case MelmeZo.Forms.FormType.KeyboardDialog:
-                    return typeof(KeyboardDialog);
+                    return typeof(MelmeZo.Forms.KeyboardDialog);
                 case MelmeZo.Forms.FormType.MessageBox:
                     return typeof(MessageBox);
                 case MelmeZo.Forms.FormType.OpenDirDialog:
                     return typeof(OpenDirDialog);
                 case MelmeZo.Forms.FormType.OpenFileDialog:
-                    return typeof(OpenFileDialog);
+                    return typeof(MelmeZo.Forms.OpenFileDialog);
                 case MelmeZo.Forms.FormType.StringDictionaryDialog:
-                    return typeof(StringDictionaryDialog);
+                    return typeof(MelmeZo.Forms.StringDictionaryDialog);
                 case MelmeZo.Forms.FormType.StringListDialog:
                     return typeof(StringListDialog);
                 case MelmeZo.Forms.FormType.InfoMessageBox:

@@ -12,7 +12,7 @@ namespace PrireVia
 {
   public partial class StringListDialog : MelmeZo.Forms.StringListDialog
   {
-    private Editor.TYP mEditor = Editor.TYP.File;
+    private Editor.TYP mEditor = Editor.TYP.FILE;
     private string mtSearchPattern = "*.*";
 
     public StringListDialog()

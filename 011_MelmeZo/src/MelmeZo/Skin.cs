@@ -60,6 +60,13 @@ namespace MelmeZo
             DialogForeground,
             DialogBackground,
             DialogHighlight,
+            MenuActive,
+            Text,
+            BACK,
+            High,
+            Normal,
+            Hightlight,
+            Middle,
         }
         /// <summary>
         /// The font style typ for the use of a forms class.
@@ -72,6 +79,12 @@ namespace MelmeZo
             RegionSmall,
             ListBox,
             Menu,
+            IXVIVAN_Font,
+            Normal,
+            MenuItemBox,
+            SmallBold,
+            NormalBold,
+            Status,
         }
         /// <summary>
         /// The forms type for the use of a forms class.
@@ -255,13 +268,20 @@ namespace MelmeZo
         {
             // Set Default colors
             Color = new Dictionary<ColorTyp, Color>();
-            // Every ColorTyp starts as LightGray, so lookups never miss a key; the three lines
-            // below then override single entries.
+            // Every ColorTyp starts as LightGray, so lookups never miss a key; the lines below
+            // then override single entries.
             foreach (string key in Enum.GetNames(typeof(ColorTyp)))
                 Color[(ColorTyp)Enum.Parse(typeof(ColorTyp), key)] = System.Drawing.Color.LightGray;
             Color[ColorTyp.Highlight] = System.Drawing.Color.OrangeRed;
             Color[ColorTyp.DialogHighlight] = System.Drawing.Color.OrangeRed;
             Color[ColorTyp.DialogBackground] = System.Drawing.Color.RoyalBlue;
+            Color[ColorTyp.MenuActive] = System.Drawing.Color.OrangeRed;
+            Color[ColorTyp.Text] = System.Drawing.Color.Black;
+            Color[ColorTyp.BACK] = System.Drawing.Color.DimGray;
+            Color[ColorTyp.High] = System.Drawing.Color.OrangeRed;
+            Color[ColorTyp.Normal] = System.Drawing.Color.Black;
+            Color[ColorTyp.Hightlight] = System.Drawing.Color.OrangeRed;
+            Color[ColorTyp.Middle] = System.Drawing.Color.Gray;
 
             //Set Default fonts
             Font = new Dictionary<FontStyle, Font>();
@@ -995,23 +1015,23 @@ namespace MelmeZo
                 // registered.
                 if (comps.Count > 0)
                 {
-                    if (regions.ContainsKey("Bottom left") && comps.ContainsKey("Traybar.Traybar"))
+                    if (regions.ContainsKey("Bottom left") && comps.ContainsKey("Clock.Time"))
                     {
                         regions["Bottom left"].ComponentName = "Clock.Time";
                         noupdates = false;
                     }
 
-                    if (regions.ContainsKey("Bottom right") && comps.ContainsKey("POI.POI"))
+                    if (regions.ContainsKey("Bottom right") && comps.ContainsKey("Clock.Date"))
                     {
                         regions["Bottom right"].ComponentName = "Clock.Date";
                         noupdates = false;
                     }
-                    if (regions.ContainsKey("Top left") && comps.ContainsKey("Clock.Date"))
+                    if (regions.ContainsKey("Top left") && comps.ContainsKey("Traybar.Traybar"))
                     {
                         regions["Top left"].ComponentName = "Traybar.Traybar";
                         noupdates = false;
                     }
-                    if (regions.ContainsKey("Top right") && comps.ContainsKey("Clock.Time"))
+                    if (regions.ContainsKey("Top right") && comps.ContainsKey("POI.POI"))
                     {
                         regions["Top right"].ComponentName = "POI.POI";
                         noupdates = false;
