@@ -543,6 +543,7 @@ namespace BMWIBus
 
             IBusDevices.Add(0, "Broadcast");
             IBusDevices.Add(24, "CD-Changer");
+            IBusDevices.Add(48, "Speech input");
             IBusDevices.Add(59, "Navigation Unit");
             IBusDevices.Add(63, "Window");
             IBusDevices.Add(67, "Menu-Screen");
@@ -550,7 +551,9 @@ namespace BMWIBus
             IBusDevices.Add(96, "Park Distance Control");
             IBusDevices.Add(104, "Radio");
             IBusDevices.Add(106, "Digital Sound Processor");
+            IBusDevices.Add(114, "Electrical seats");
             IBusDevices.Add(120, "CD-Changer");
+            IBusDevices.Add(127, "GPS module");
             IBusDevices.Add(128, "IKE");
             IBusDevices.Add(187, "TV-Module");
             IBusDevices.Add(191, "Light Control Module");

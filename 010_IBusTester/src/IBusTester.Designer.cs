@@ -113,7 +113,7 @@ namespace IBusTester
             this.panel1.Controls.Add( this.picRTS );
             this.panel1.Controls.Add( this.lbDTR );
             this.panel1.Controls.Add( this.picDTR );
-            this.pnlMain.SetDocking( this.panel1, MelmeZo.Controls.Panel.DOCK.RIGHT );
+            this.pnlMain.SetDocking( this.panel1, MelmeZo.Controls.Panel.DOCK.Right );
             this.pnlMain.SetFaktor( this.panel1, 0.5D );
             this.panel1.Location = new System.Drawing.Point( 590, 0 );
             this.panel1.Name = "panel1";
@@ -134,7 +134,7 @@ namespace IBusTester
             // 
             this.picCTS.Background = global::IBusTester.Properties.Resources.delete2;
             this.picCTS.BackgroundImageLayout = System.Windows.Forms.ImageLayout.None;
-            this.panel1.SetDocking( this.picCTS, MelmeZo.Controls.Panel.DOCK.LEFT_BOTTOM );
+            this.panel1.SetDocking( this.picCTS, MelmeZo.Controls.Panel.DOCK.NextControl );
             this.panel1.SetFaktor( this.picCTS, 1D );
             this.picCTS.Location = new System.Drawing.Point( 0, 98 );
             this.picCTS.Name = "picCTS";
@@ -167,7 +167,7 @@ namespace IBusTester
             // 
             this.picRTS.Background = global::IBusTester.Properties.Resources.delete2;
             this.picRTS.BackgroundImageLayout = System.Windows.Forms.ImageLayout.None;
-            this.panel1.SetDocking( this.picRTS, MelmeZo.Controls.Panel.DOCK.LEFT_BOTTOM );
+            this.panel1.SetDocking( this.picRTS, MelmeZo.Controls.Panel.DOCK.NextControl );
             this.panel1.SetFaktor( this.picRTS, 1D );
             this.picRTS.Location = new System.Drawing.Point( 0, 49 );
             this.picRTS.Name = "picRTS";
@@ -189,7 +189,7 @@ namespace IBusTester
             // 
             this.picDTR.Background = global::IBusTester.Properties.Resources.delete2;
             this.picDTR.BackgroundImageLayout = System.Windows.Forms.ImageLayout.None;
-            this.panel1.SetDocking( this.picDTR, MelmeZo.Controls.Panel.DOCK.LEFT_BOTTOM );
+            this.panel1.SetDocking( this.picDTR, MelmeZo.Controls.Panel.DOCK.NextControl );
             this.panel1.SetFaktor( this.picDTR, 1D );
             this.picDTR.Location = new System.Drawing.Point( 0, 0 );
             this.picDTR.Name = "picDTR";

@@ -106,6 +106,9 @@ namespace IBusTester
     }
 
     private Logging mLoggin = new Logging();
+    // The lines' state last reported by the bus component, which the icons show.
+    private bool mDTR = false;
+    private bool mRTS = false;
 
     private IBusDeviceList mIgnoreSender;
     private IBusDeviceList mIgnoreReceiver;
@@ -189,7 +192,7 @@ namespace IBusTester
     }
 
     /// <summary>
-    /// The list is cleared first, so calling this again rebuilds the same 25 entries in the same
+    /// The list is cleared first, so calling this again rebuilds the same 24 entries in the same
     /// order.
     /// </summary>
     private void Init( ref IBusDeviceList lst )
@@ -198,26 +201,25 @@ namespace IBusTester
       lst.Add( new IBusDevice( 0x00, "Broadcast" ) );
       lst.Add( new IBusDevice( 0x18, "CD-Changer" ) );
       lst.Add( new IBusDevice( 0x30, "Speech input" ) );
-      lst.Add( new IBusDevice( 0x3B, "Navigation unit" ) );
-      lst.Add( new IBusDevice( 0x3F, "DIS extern" ) );
-      lst.Add( new IBusDevice( 0x43, "Menuscreen" ) );
+      lst.Add( new IBusDevice( 0x3B, "Navigation Unit" ) );
+      lst.Add( new IBusDevice( 0x3F, "Window" ) );
+      lst.Add( new IBusDevice( 0x43, "Menu-Screen" ) );
       lst.Add( new IBusDevice( 0x50, "MFL - Steering wheel" ) );
-      lst.Add( new IBusDevice( 0x60, "PDC - Park distance control" ) );
+      lst.Add( new IBusDevice( 0x60, "Park Distance Control" ) );
       lst.Add( new IBusDevice( 0x68, "Radio" ) );
-      lst.Add( new IBusDevice( 0x6A, "DPA - Digital sound processor" ) );
+      lst.Add( new IBusDevice( 0x6A, "Digital Sound Processor" ) );
       lst.Add( new IBusDevice( 0x72, "Electrical seats" ) );
-      lst.Add( new IBusDevice( 0x78, "CD-Changer New" ) );
       lst.Add( new IBusDevice( 0x7F, "GPS module" ) );
       lst.Add( new IBusDevice( 0x80, "IKE" ) );
-      lst.Add( new IBusDevice( 0xBB, "TV module" ) );
-      lst.Add( new IBusDevice( 0xBF, "LCM - Light control module" ) );
+      lst.Add( new IBusDevice( 0xBB, "TV-Module" ) );
+      lst.Add( new IBusDevice( 0xBF, "Light Control Module" ) );
       lst.Add( new IBusDevice( 0xC0, "MID" ) );
       lst.Add( new IBusDevice( 0xC8, "Telephone" ) );
-      lst.Add( new IBusDevice( 0xD0, "Navigation location" ) );
-      lst.Add( new IBusDevice( 0xE7, "OBC check control" ) );
-      lst.Add( new IBusDevice( 0xED, "Video module" ) );
-      lst.Add( new IBusDevice( 0xF0, "Boardmonitor" ) );
-      lst.Add( new IBusDevice( 0xFF, "Broadcast high" ) );
+      lst.Add( new IBusDevice( 0xD0, "Navigation Location" ) );
+      lst.Add( new IBusDevice( 0xE7, "OBC Check Control" ) );
+      lst.Add( new IBusDevice( 0xED, "Lights - Wipers - Seat" ) );
+      lst.Add( new IBusDevice( 0xF0, "Boardmonitor button" ) );
+      lst.Add( new IBusDevice( 0xFF, "Broadcast High" ) );
       lst.Add( new IBusDevice( 0xAC, "CISIBus" ) );
       lst.Add( new IBusDevice( 0xCC, "MelmeZo" ) );
     }
@@ -406,8 +408,8 @@ namespace IBusTester
 
         // A null line state means the message carries no news for that signal, so its icon keeps
         // its current image.
-        if ( code.DTR != null ) picDTR.BackgroundImage = code.DTR.Value ? Properties.Resources.plug : Properties.Resources.delete2;
-        if ( code.RTS != null ) picRTS.BackgroundImage = code.RTS.Value ? Properties.Resources.plug : Properties.Resources.delete2;
+        if ( code.DTR != null ) picDTR.BackgroundImage = ( mDTR = code.DTR.Value ) ? Properties.Resources.plug : Properties.Resources.delete2;
+        if ( code.RTS != null ) picRTS.BackgroundImage = ( mRTS = code.RTS.Value ) ? Properties.Resources.plug : Properties.Resources.delete2;
         if ( code.CTS != null ) picCTS.BackgroundImage = code.CTS.Value ? Properties.Resources.plug : Properties.Resources.delete2;
 
         if ( mLoggin.Status )
@@ -447,7 +449,7 @@ namespace IBusTester
       lstLog.Refresh();
       // Rows accumulate in memory for the whole session until "Clear list" is used or the
       // component is disposed.
-      mtLogHTML += "\n" + "<tr><td>" + cTime.ToString( "G" ) + "</td><td>" + CodeString + "</td><td>" + Sender + "</td><td>" + Receiver + "</td></tr>";
+      mtLogHTML += "\n" + "<tr><td>" + cTime.ToString( "G" ) + "</td><td>" + CodeString + "</td><td>" + Sender + "</td><td>" + Receiver + "</td><td>" + GetKnownMessage( CodeString ) + "</td></tr>";
       // CSV fields are separated by semicolons and each row ends with a single "\n". Example:
       // "01.02.2024 10:00:00;50 04 68 32 11 1F;MFL - Steering wheel;Radio".
       mtLogCSV += cTime.ToString( "G" ) + ";" + CodeString + ";" + Sender + ";" + Receiver + "\n";
@@ -564,13 +566,12 @@ namespace IBusTester
             Close();
             break;
           case "Enable/Disable RTS":
-            // The request is the inverse of the shown state: a delete2 icon means the line is off,
-            // so true asks to switch it on. The icon itself changes only when the bus answers with
-            // a code message.
-            PostMessage( new MSG_CODE() { Receiver = "BMWIBus.IBus", RTS = picRTS.BackgroundImage == Properties.Resources.delete2 } );
+            // The request is the inverse of the reported state: a line that is off is asked to
+            // switch on. The icon itself changes only when the bus answers with a code message.
+            PostMessage( new MSG_CODE() { Receiver = "BMWIBus.IBus", RTS = !mRTS } );
             break;
           case "Enable/Disable DTR":
-            PostMessage( new MSG_CODE() { Receiver = "BMWIBus.IBus", DTR = picDTR.BackgroundImage == Properties.Resources.delete2 } );
+            PostMessage( new MSG_CODE() { Receiver = "BMWIBus.IBus", DTR = !mDTR } );
             break;
         }
       }
