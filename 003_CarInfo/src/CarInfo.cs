@@ -253,7 +253,7 @@ namespace CarInfo
                 case "Distance":
                     // The request is posted only when the user picks "Reset"; dismissing the menu
                     // sends nothing.
-                    switch (ContextMenu.Show("Reset"))
+                    switch (MelmeZo.Forms.ContextMenu.Show("Reset"))
                     {
                         case "Reset":
                             tmp.Distance = 0;
@@ -262,7 +262,7 @@ namespace CarInfo
                     }
                     break;
                 case "AverageSpeed":
-                    switch (ContextMenu.Show("Reset"))
+                    switch (MelmeZo.Forms.ContextMenu.Show("Reset"))
                     {
                         case "Reset":
                             tmp.AverageSpeed = 0;
@@ -273,7 +273,7 @@ namespace CarInfo
                 case "Heating":
                     // Heating and air conditioning get an explicit on/off choice rather than a
                     // toggle, so the request does not depend on the cached state.
-                    switch (ContextMenu.Show("On", "Off"))
+                    switch (MelmeZo.Forms.ContextMenu.Show("On", "Off"))
                     {
                         case "On":
                             tmp.Heating = true;
@@ -286,7 +286,7 @@ namespace CarInfo
                     }
                     break;
                 case "Condition":
-                    switch (ContextMenu.Show("On", "Off"))
+                    switch (MelmeZo.Forms.ContextMenu.Show("On", "Off"))
                     {
                         case "On":
                             tmp.Condition = true;
@@ -308,7 +308,7 @@ namespace CarInfo
                 {
                     if ("Consumption " + kvp.Key == txt)
                     {
-                        switch (ContextMenu.Show("Reset"))
+                        switch (MelmeZo.Forms.ContextMenu.Show("Reset"))
                         {
                             case "Reset":
                                 tmp.Consumption.Add(kvp.Key, 0.0f);

@@ -453,6 +453,7 @@ namespace DriverLog
             this.drvlogMain.SelectedItem = null;
             this.drvlogMain.Size = new System.Drawing.Size(150, 150);
             this.drvlogMain.TabIndex = 0;
+            this.drvlogMain.Click += new System.EventHandler(this.drvlogMain_Click);
             // 
             // mainTargets
             // 
@@ -464,6 +465,7 @@ namespace DriverLog
             this.mainTargets.SelectedItem = null;
             this.mainTargets.Size = new System.Drawing.Size(150, 150);
             this.mainTargets.TabIndex = 1;
+            this.mainTargets.Click += new System.EventHandler(this.mainTargets_Click);
             this.mainTargets.Visible = false;
             // 
             // drvinfo
@@ -476,6 +478,7 @@ namespace DriverLog
             this.drvinfo.SelectedItem = null;
             this.drvinfo.Size = new System.Drawing.Size(150, 150);
             this.drvinfo.TabIndex = 2;
+            this.drvinfo.Click += new System.EventHandler(this.drvinfo_Click);
             this.drvinfo.Visible = false;
             // 
             // drveingabe
@@ -488,6 +491,7 @@ namespace DriverLog
             this.drveingabe.SelectedItem = null;
             this.drveingabe.Size = new System.Drawing.Size(150, 150);
             this.drveingabe.TabIndex = 3;
+            this.drveingabe.Click += new System.EventHandler(this.drveingabe_Click);
             this.drveingabe.Visible = false;
             // 
             this.Controls.Add(this.drveingabe);

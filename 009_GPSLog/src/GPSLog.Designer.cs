@@ -86,9 +86,9 @@ namespace GPSLog
             stringDictionaryConfigElement1.CanInsert = true;
             stringDictionaryConfigElement1.Key = "MARKER";
             stringDictionaryConfigElement1.Name = "MARKER";
-            stringDictionaryConfigElement1.NameEditor = MelmeZo.Config.Editor.TYP.Text;
+            stringDictionaryConfigElement1.NameEditor = MelmeZo.Config.Editor.TYP.KEYBOARD;
             stringDictionaryConfigElement1.NameSearchPattern = "*.*";
-            stringDictionaryConfigElement1.ValueEditor = MelmeZo.Config.Editor.TYP.Text;
+            stringDictionaryConfigElement1.ValueEditor = MelmeZo.Config.Editor.TYP.KEYBOARD;
             stringDictionaryConfigElement1.ValueSearchPattern = "*.*";
             this.Config.AddRange(new MelmeZo.Config.ConfigElementBase[] {
             stringListConfigElement1,

@@ -43,9 +43,9 @@ namespace GPSLog
 
         public override void Close()
         {
-            // While logging, closing a visible page stops logging and saves; closing it while
-            // hidden only hides it again, so logging keeps running and nothing is saved yet.
-            if (mfLog && Visible)
+            // While logging, closing a visible page only hides it, so logging keeps running and
+            // nothing is saved yet; closing it while hidden stops logging and saves.
+            if (mfLog && !Visible)
             {
                 // StopLog runs before saving so the stop marker it adds is saved too.
                 this.StopLog();
@@ -119,7 +119,7 @@ namespace GPSLog
         }
 
     
-        public override void Save()
+        private void SaveKml()
         {
             // Without at least one marker nothing is exported, even if points were recorded.
             if (this.mtMarker.Count == 0) return;
@@ -229,7 +229,7 @@ namespace GPSLog
                 this.Close();
             }
             else if (((MelmeZo.Controls.ListBox.ListBoxItem)this.lstSelect.SelectedItem).Text == "Save")
-                this.Save();
+                this.SaveKml();
             else if (((MelmeZo.Controls.ListBox.ListBoxItem)this.lstSelect.SelectedItem).Text == "Clear")
             {
                 // Clearing only changes memory. The config entries are overwritten the next time
