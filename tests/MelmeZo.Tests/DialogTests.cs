@@ -1,0 +1,40 @@
+using System;
+using System.IO;
+using MelmeZo;
+using Xunit;
+using static MelmeZo.Message;
+
+/// <summary>
+/// The dialogs under the PrireVia skin, and the crash screen's log.
+/// </summary>
+public class DialogTests
+{
+	public DialogTests()
+	{
+		TestRuntime.Boot();
+	}
+
+	[Fact]
+	public void ContextMenuReturnsTheClickedStringOrNullOnCancel()
+	{
+		var chosen = TestRuntime.Open(() => MelmeZo.Forms.ContextMenu.Show("a", "b", "c"));
+		TestRuntime.Post(MESSAGES.USER_LEFT, MESSAGES.USER_LEFT, MESSAGES.USER_CLICK);
+		Assert.Equal("b", TestRuntime.Result(chosen));
+
+		var cancelled = TestRuntime.Open(() => MelmeZo.Forms.ContextMenu.Show("a", "b"));
+		TestRuntime.Post(MESSAGES.USER_LEFT, MESSAGES.SELECT_BUTTON);
+		Assert.Null(TestRuntime.Result(cancelled));
+	}
+
+	[Fact]
+	public void CrashLogIsWrittenToTheUsersLogFolder()
+	{
+		string log = Path.Combine(TestRuntime.PersonalPath, "log");
+		TestRuntime.Run(() =>
+		{
+			using (ExceptionHandler handler = new ExceptionHandler())
+				handler.WriteLog(new InvalidOperationException("boom"));
+		});
+		Assert.Contains(Directory.GetFiles(log, "*.Err"), f => File.ReadAllText(f).Contains("<Message>boom</Message>"));
+	}
+}

@@ -1,0 +1,82 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+using MelmeZo;
+using Xunit;
+using static MelmeZo.Message;
+
+/// <summary>
+/// The PrireVia skin: its list and its main menu.
+/// </summary>
+public class PrireViaTests
+{
+	/// <summary>The skin's list, with its key and mouse handlers reachable.</summary>
+	class List : Controls.ListBox
+	{
+		public void Key(Keys key) { OnKeyDown(new KeyEventArgs(key)); }
+		public void Press(int x, int y) { OnMouseClick(new MouseEventArgs(MouseButtons.Left, 1, x, y, 0)); }
+	}
+
+	/// <summary>A screen the menu opens.</summary>
+	public class Target : MelmeZo.Forms.Component { }
+
+	public PrireViaTests()
+	{
+		TestRuntime.Boot();
+	}
+
+	[Fact]
+	public void SkinListSelectsByTextKeysAndClickInItsScrolledWindow()
+	{
+		TestRuntime.Run(() =>
+		{
+			Assert.IsType<Controls.ListBox>(Runtime.UpdateControl(new MelmeZo.Controls.ListBox()));
+			List lst = new List() { Rows = 2, Size = new Size(200, 100) };
+			lst.Items.AddRange(new object[] { "a", "b", "c" });
+			int clicks = 0;
+			lst.Click += (s, e) => clicks++;
+
+			lst.Select("c");
+			Assert.Equal(2, lst.SelectedIndex);
+			lst.Key(Keys.Down);
+			Assert.Equal("c", lst.SelectedItem);
+			lst.Key(Keys.Up);
+			Assert.Equal(1, lst.SelectedIndex);
+			lst.Select("x");
+			Assert.Null(lst.SelectedItem);
+
+			// "c" scrolled the window down one row, so the top row now shows "b".
+			lst.SelectedIndex = 2;
+			lst.Press(50, 25);
+			Assert.Equal("b", lst.SelectedItem);
+			Assert.Equal(1, clicks);
+			lst.Press(50, 200);
+			Assert.Equal(1, clicks);
+		});
+	}
+
+	[Fact]
+	public void MainMenuOpensTheComponentOfTheClickedItem()
+	{
+		TestRuntime.Run(() =>
+		{
+			if (!Components.All.ContainsKey(typeof(Target).FullName))
+				Components.Add(typeof(Target).Assembly.Location, typeof(Target).FullName, typeof(Target));
+			MelmeZo.Menu.Items = new System.Collections.Generic.List<MelmeZo.Menu.MenuItem>
+			{
+				new MelmeZo.Menu.MenuItem("Other", "No.Such", false),
+				new MelmeZo.Menu.MenuItem("Target", typeof(Target).FullName, false),
+			};
+			// The menu reads the items when it loads.
+			Components.Loaded["PrireVia.MainMenu"].Close();
+			Components.Load("PrireVia.MainMenu");
+		});
+		TestRuntime.Post(MESSAGES.USER_LEFT, MESSAGES.USER_LEFT, MESSAGES.USER_CLICK);
+		TestRuntime.Run(() =>
+		{
+			Assert.IsType<Target>(Components.Current);
+			Assert.True(Components.Current.Visible);
+			Components.Current.Close();
+		});
+	}
+}
