@@ -155,7 +155,7 @@ namespace Config
 							this.AddCurrentStatus(Language.GetString(" [ok]"));
 							// On Windows paths are stored lower-case so the later lookup of new
 							// assemblies ignores case.
-							if(Environment.OSVersion.Platform == PlatformID.Unix)
+							if(System.Environment.OSVersion.Platform == PlatformID.Unix)
 								mtFileNames.Add(_filePath);
 							else
 								mtFileNames.Add(_filePath.ToLower());
@@ -180,10 +180,10 @@ namespace Config
                                 if (!mfIsUpdate)
                                 {
                                     // jetzt nach einem freien Platz im Menu suchen, wenn keiner vorhanden beim letzten iteration ans Menu anhängen.
-                                    foreach (KeyValuePair<String, Type> t in Components.MainComponents)
+                                    foreach (KeyValuePair<String, Type> t in MelmeZo.Components.MainComponents)
                                     {
                                         // only for the new ones
-                                        if (mtFileNames.Contains(Components.AssemblyFile(t.Value).ToLower()))
+                                        if (mtFileNames.Contains(System.Environment.OSVersion.Platform == PlatformID.Unix ? MelmeZo.Components.AssemblyFile(t.Value) : MelmeZo.Components.AssemblyFile(t.Value).ToLower()))
                                         {
                                             Boolean tIsNotListed = false;
 
@@ -216,7 +216,7 @@ namespace Config
                                 this.AddStatus(Language.GetString("Restart."));
                                 // Exit code 2 closes the main form to request a restart for a core
                                 // update.
-                                Environment.ExitCode = 2;
+                                System.Environment.ExitCode = 2;
 								MelmeZo.Runtime.Form.Close();
 								break;
 						}
@@ -227,7 +227,7 @@ namespace Config
 			{
 				this.Refresh();
                 // For *NIX
-                if (Environment.OSVersion.Platform != PlatformID.Unix)
+                if (System.Environment.OSVersion.Platform != PlatformID.Unix)
                     Application.DoEvents();
 
 				this.BeginInvoke(new MethodInvoker(Start));
@@ -291,7 +291,7 @@ namespace Config
 			// A trailing separator keeps a sibling such as "AppX" from matching base "App".
 			String _base = System.IO.Path.GetFullPath(baseFolder).TrimEnd(System.IO.Path.DirectorySeparatorChar, System.IO.Path.AltDirectorySeparatorChar) + System.IO.Path.DirectorySeparatorChar;
 			String _full = System.IO.Path.GetFullPath(path);
-			StringComparison _comparison = (Environment.OSVersion.Platform == PlatformID.Unix) ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase;
+			StringComparison _comparison = (System.Environment.OSVersion.Platform == PlatformID.Unix) ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase;
 			return _full.StartsWith(_base, _comparison);
 		}
 

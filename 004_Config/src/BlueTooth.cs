@@ -21,7 +21,7 @@ namespace Config
 
 		#region Part of OnLoad
 
-		internal Menu lstBlueTooth;
+		internal MelmeZo.Controls.Menu lstBlueTooth;
 
 		#endregion
 		#endregion

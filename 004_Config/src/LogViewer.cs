@@ -11,7 +11,7 @@ namespace Config
 {
 	public partial class LogViewer : Component
 	{
-		internal Menu lstLogFiles;
+		internal MelmeZo.Controls.Menu lstLogFiles;
 
 
 		#region Classes
@@ -101,7 +101,7 @@ namespace Config
 				{
 					System.Xml.XmlNode node = GetElementByName(Root, "Exception");
 					if (node == null) return "";
-					return GetValue(GetElementByName(node, "Source"));
+					return GetValueByName(node, "Source");
 				}
 			}
 			public String Date
@@ -138,7 +138,9 @@ namespace Config
 			{
 				get
 				{
-					return GetValueByName(Root, "DirectoryPath");
+					System.Xml.XmlNode node = GetElementByName(Root, "Application");
+					if (node == null) return "";
+					return GetValueByName(node, "DirectoryPath");
 				}
 			}
 
@@ -264,7 +266,7 @@ namespace Config
 				LogFile fi = (LogFile)lstLogFiles.SelectedItem.Object;
 
 				String dir;
-				string r = ContextMenu.Show(new string[] { "View", "Copy", "Delete", "Delete all" });
+				string r = MelmeZo.Forms.ContextMenu.Show(new string[] { "View", "Copy", "Delete", "Delete all" });
 				switch (r)
 				{
 					case "View":

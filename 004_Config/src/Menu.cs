@@ -195,8 +195,8 @@ namespace Config
             {
                 if (lstMenu.SelectedItem.ParentItem == null)
                 {
-                    MelmeZo.Runtime.SaveMenu();
                     Close();
+                    MelmeZo.Runtime.SaveMenu();
                 }
                 else
                 {

@@ -18,7 +18,7 @@ namespace Config
 	{
 
 
-		internal Menu lstRegions;
+		internal MelmeZo.Controls.Menu lstRegions;
 
 
 		/// <summary>
@@ -45,7 +45,7 @@ namespace Config
 			mCBList.Clear();
 			mCBList.Add("Cancel");
 			mCBList.Add("Empty");
-			mCBList.AddRange(Components.RegionComponents.Keys); 
+			mCBList.AddRange(MelmeZo.Components.RegionComponents.Keys); 
 
 			lstRegions.Items.Add(new MenuItem(MENUITEM_TYP.BACK));
 			foreach (KeyValuePair<String, Skin.Region> kp in Skin.Current.Regions)
@@ -99,7 +99,7 @@ namespace Config
 			else
 			{
 				int i=lstRegions.SelectedIndex;
-				String r = ContextMenu.Show(mCBList.ToArray());
+				String r = MelmeZo.Forms.ContextMenu.Show(mCBList.ToArray());
 				switch (r)
 				{
 					case "Cancel":

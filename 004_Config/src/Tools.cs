@@ -19,7 +19,7 @@ namespace Config
 
 
 
-		internal Menu lstTools;
+		internal MelmeZo.Controls.Menu lstTools;
 
 
 		/// <summary>

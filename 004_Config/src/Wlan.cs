@@ -24,7 +24,7 @@ namespace Config
 
 		#region Part of OnLoad
 
-		internal Menu lstWlan;
+		internal MelmeZo.Controls.Menu lstWlan;
 
 
 
@@ -88,7 +88,7 @@ namespace Config
 					List<String> subContextMenu = new List<String>();
 					subContextMenu.Add("Add Access Point");
 					subContextMenu.Add("Connect"); 
-					string clickContextMenuItem = ContextMenu.Show(subContextMenu.ToArray());
+					string clickContextMenuItem = MelmeZo.Forms.ContextMenu.Show(subContextMenu.ToArray());
 					switch (clickContextMenuItem)
 					{
 						case "Add Access Point":
