@@ -113,7 +113,7 @@ namespace IBusTester
             this.panel1.Controls.Add( this.picRTS );
             this.panel1.Controls.Add( this.lbDTR );
             this.panel1.Controls.Add( this.picDTR );
-            this.pnlMain.SetDocking( this.panel1, MelmeZo.Controls.Panel.DOCK.Right );
+            this.pnlMain.SetDocking( this.panel1, MelmeZo.Controls.Panel.DOCK.PrevControl );
             this.pnlMain.SetFaktor( this.panel1, 0.5D );
             this.panel1.Location = new System.Drawing.Point( 590, 0 );
             this.panel1.Name = "panel1";

@@ -412,7 +412,8 @@ namespace IBusTester
         if ( code.RTS != null ) picRTS.BackgroundImage = ( mRTS = code.RTS.Value ) ? Properties.Resources.plug : Properties.Resources.delete2;
         if ( code.CTS != null ) picCTS.BackgroundImage = code.CTS.Value ? Properties.Resources.plug : Properties.Resources.delete2;
 
-        if ( mLoggin.Status )
+        // A reply with the lines' state only carries no frame, so it adds no row.
+        if ( mLoggin.Status && code.CodeString != null )
         {
           String CodeString = code.CodeString != null ? code.CodeString : "";
           String Sender = code.DataSender != null ? code.DataSender : "";
