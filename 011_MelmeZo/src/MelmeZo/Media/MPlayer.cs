@@ -390,7 +390,7 @@ namespace MelmeZo.Media
 				try
 				{
 					if (mProcess != null && !mProcess.HasExited)
-						mProcess.StandardInput.WriteLine("volume 100 1");
+						mProcess.StandardInput.WriteLine("volume " + (int)(miVolume * AudioManager.VolumeFactor) + " 1");
 				}
 				catch { }
 			}
