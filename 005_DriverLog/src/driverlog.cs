@@ -68,8 +68,9 @@ namespace DriverLog
         private string BookFile(string Datum, string Time)
         {
             // BookLoad finds a file only when it is given the same date and time strings that
-            // BookSave used to write it.
-            return "mFields.zielort1 am " + Datum + " um " + Time + " Uhr.xml";
+            // BookSave used to write it. A short date such as 12/13/2026 would name folders, so
+            // its slashes become dashes.
+            return "mFields.zielort1 am " + Datum.Replace('/', '-') + " um " + Time + " Uhr.xml";
         }
 
         public void BookLoad(string Datum, string Time)
