@@ -159,7 +159,6 @@ namespace TDxInput
 
         public void Dispose()
         {
-            this.Finalize();
             GC.SuppressFinalize(this);
         }
     }
@@ -286,7 +285,6 @@ namespace TDxInput
 
         public void Dispose()
         {
-            this.Finalize();
             GC.SuppressFinalize(this);
         }
     }
@@ -492,7 +490,6 @@ namespace TDxInput
 
         public void Dispose()
         {
-            this.Finalize();
             GC.SuppressFinalize(this);
         }
     }

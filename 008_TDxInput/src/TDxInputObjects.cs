@@ -54,6 +54,8 @@ namespace TDxInput
         public virtual extern void Connect();
         [DispId(2), MethodImpl(MethodImplOptions.InternalCall)]
         public virtual extern void Disconnect();
+        [DispId(3)]
+        public virtual extern Sensor Sensor { [MethodImpl(MethodImplOptions.InternalCall), DispId(3)] get; }
         [DispId(7), MethodImpl(MethodImplOptions.InternalCall)]
         public virtual extern void LoadPreferences([MarshalAs(UnmanagedType.BStr), In] string PreferencesName);
     }

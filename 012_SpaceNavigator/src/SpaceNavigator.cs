@@ -151,6 +151,21 @@ namespace SpaceNavigator
 
         #endregion
 
+        public override void OnLoaded(EventArgs e)
+        {
+            base.OnLoaded(e);
+            oDevice = new DeviceClass();
+            oSensor = oDevice.Sensor;
+            oSensor.SensorInput += new _ISensorEvents_SensorInputEventHandler(oSensor_SensorInput);
+            oDevice.Connect();
+        }
+
+        public override void Close()
+        {
+            oDevice.Disconnect();
+            base.Close();
+        }
+
         /// <summary>
         /// Simuliere Tastenkommandos
         /// </summary>
@@ -161,17 +176,17 @@ namespace SpaceNavigator
             switch (sCtrl)
             {
                 case "DOWN":
-                    this.PostMessage(MelmeZo.Message.MESSAGES.DOWN);
+                    this.PostMessage(MelmeZo.Message.MESSAGES.USER_LEFT);
                     
                     break;
                 case "UP":
-                    this.PostMessage(MelmeZo.Message.MESSAGES.UP);
+                    this.PostMessage(MelmeZo.Message.MESSAGES.USER_RIGHT);
                     break;
                 case "ClickL":
-                    this.PostMessage(MelmeZo.Message.MESSAGES.LEFT);
+                    this.PostMessage(MelmeZo.Message.MESSAGES.USER_CLICK);
                     break;
                 case "ClickR":
-                    this.PostMessage(MelmeZo.Message.MESSAGES.RIGHT);
+                    this.PostMessage(MelmeZo.Message.MESSAGES.USER_RIGHT_CLICK);
                     break;
                 case "None":
                     break;
