@@ -106,23 +106,25 @@ public class MediaTests : IDisposable
 	}
 
 	[Fact]
-	public void PlayAndPlayListPlayTheFileAndReportItsValues()
+	public void PlayAndThenPlayListPlayTheFileAndReportItsValues()
 	{
 		string wav = Wav(60, 8000), list = Path.Combine(Dir, "list.m3u");
 		File.WriteAllText(list, wav + "\n");
-		foreach (Action<MPlayer> play in new Action<MPlayer>[] { p => p.Play(wav), p => p.PlayList(list) })
+		MPlayer mp = TestRuntime.Run(() => new MPlayer());
+		try
 		{
-			MPlayer mp = Playing(play);
-			try
+			// The same player goes on to the next file once the first one's process is gone.
+			foreach (Action play in new Action[] { () => mp.Play(wav), () => mp.PlayList(list) })
 			{
+				TestRuntime.Run(play);
+				WaitFor(() => mp.Time.Ticks > 0 && mp.TimeLength.Ticks > 0 && mp.Bitrate > 0);
 				Assert.True(mp.IsAlive);
 				Assert.Equal(60, Seconds(mp.TimeLength));
 				Assert.InRange(Seconds(mp.Time), 0.1, 10);
-				WaitFor(() => mp.Bitrate > 0);
 				Assert.Equal(128, mp.Bitrate);
 			}
-			finally { TestRuntime.Run(mp.Dispose); }
 		}
+		finally { TestRuntime.Run(mp.Dispose); }
 	}
 
 	[Fact]

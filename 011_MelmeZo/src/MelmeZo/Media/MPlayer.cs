@@ -511,6 +511,7 @@ namespace MelmeZo.Media
 			DisposeTimer();
 			mbProcessInit = false;			
 			mbPause = false;
+			mTimeLength = new DateTime();
 
 			Process p = new Process();
 			String AppPath, ProgramPath;
@@ -614,6 +615,10 @@ namespace MelmeZo.Media
 		}
 		private void p_Exited(object sender, System.EventArgs e)
 		{
+			// A process that _Play replaced or Dispose dropped may end late; only the current one
+			// resets the timer, the times and the video.
+			if (sender != mProcess)
+				return;
 			if (Runtime.Form != null)
 				Runtime.Form.BeginInvoke(new MethodInvoker(HideVideoControl));
 			DisposeTimer();
