@@ -5,7 +5,6 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Text;
-using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 using MelmeZo;
@@ -216,7 +215,7 @@ public class MediaTests : IDisposable
 			string saved = File.Exists(conf) ? File.ReadAllText(conf) : null;
 			try
 			{
-				File.WriteAllText(conf, "Das Erste:506000000:INVERSION_AUTO:BANDWIDTH_8_MHZ:FEC_2_3:FEC_NONE:QAM_16:TRANSMISSION_MODE_8K:GUARD_INTERVAL_1_4:HIERARCHY_NONE:257:258:513\nZDF:562000000:INVERSION_AUTO\n");
+				File.WriteAllText(conf, "Das Erste:506000000:INVERSION_AUTO:257:258\nZDF:562000000:INVERSION_AUTO:545:546\n");
 				Assert.Equal(new List<string> { "Das Erste", "ZDF" }, mp.DVBChannels());
 			}
 			finally
@@ -228,35 +227,31 @@ public class MediaTests : IDisposable
 	}
 
 	[Fact]
-	public void ASecondAudioPausesTheFirstUntilItIsDisposed()
+	public void ASecondAudioTakesTheFrontAndItsTrackMessagesUntilItIsDisposed()
 	{
+		List<string> got = new List<string>();
 		Audio first = new Audio(), second = null;
+		first.OnNextTrack += (s, e) => got.Add("first");
 		try
 		{
 			TestRuntime.Run(() => first.Play(Wav(60, 8000)));
 			WaitFor(() => first.Time.Ticks > 0);
 			second = new Audio();
+			second.OnNextTrack += (s, e) => got.Add("next");
+			second.OnPrevTrack += (s, e) => got.Add("prev");
 			Assert.True(first.IsPaused);
 			Assert.True(second.IsActivePlayer);
+			TestRuntime.Post(MESSAGES.AUDIO_NEXT_TRACK, MESSAGES.AUDIO_PREV_TRACK);
+			Assert.Equal(new List<string> { "next", "prev" }, got);
 			second.Dispose();
 			Assert.False(first.IsPaused);
 			Assert.True(first.IsActivePlayer);
 		}
-		finally { TestRuntime.Run(first.Dispose); }
-	}
-
-	[Fact]
-	public void TrackMessagesReachTheFrontAudio()
-	{
-		List<string> got = new List<string>();
-		Audio back = new Audio(), front = new Audio();
-		back.OnNextTrack += (s, e) => got.Add("back");
-		front.OnNextTrack += (s, e) => got.Add("next");
-		front.OnPrevTrack += (s, e) => got.Add("prev");
-		TestRuntime.Post(MESSAGES.AUDIO_NEXT_TRACK, MESSAGES.AUDIO_PREV_TRACK);
-		front.Dispose();
-		back.Dispose();
-		Assert.Equal(new List<string> { "next", "prev" }, got);
+		finally
+		{
+			if (second != null) second.Dispose();
+			TestRuntime.Run(first.Dispose);
+		}
 	}
 
 	[Fact]
