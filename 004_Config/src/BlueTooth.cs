@@ -62,6 +62,7 @@ namespace Config
 			lstBlueTooth.Items.Clear();
 			lstBlueTooth.Items.Add(new MenuItem(MENUITEM_TYP.BACK));
 			lstBlueTooth.Items.Add(new BlueToothMenuItem());
+			lstBlueTooth.Refresh();
 		}
 		public override bool OnMessage(MelmeZo.Message.MSG msg)
 		{

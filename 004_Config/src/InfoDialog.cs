@@ -51,6 +51,7 @@ namespace Config
 			// lblDescription
 			// 
 			this.lblDescription.Dock = System.Windows.Forms.DockStyle.Fill;
+			this.lblDescription.LineHeight = 40;
 			this.lblDescription.Multiline = true;
 			this.lblDescription.Name = "lblDescription";
 			this.lblDescription.TabStop = false;
@@ -59,9 +60,10 @@ namespace Config
 			// lblAuthor
 			// 
 			this.lblAuthor.Dock = System.Windows.Forms.DockStyle.Bottom;
+			this.lblAuthor.LineHeight = 30;
 			this.lblAuthor.Multiline = true;
 			this.lblAuthor.Name = "lblAuthor";
-			this.lblAuthor.Size = new System.Drawing.Size(569, 60);
+			this.lblAuthor.Size = new System.Drawing.Size(569, 70);
 			this.lblAuthor.TabStop = false;
 			this.lblAuthor.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
 			// 

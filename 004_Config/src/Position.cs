@@ -94,6 +94,7 @@ namespace Config
 						this.mHeight.Data[0] = Convert.ToString(Runtime.Form.Height);
 						break;
 				}				
+				this.lstTools.Refresh();
 				// Saves after every pick, including when the text matched no case.
 				Runtime.SaveRuntime();
 			}
