@@ -43,7 +43,7 @@ public class PrireViaTests
 			lst.Key(Keys.Up);
 			Assert.Equal(1, lst.SelectedIndex);
 			lst.Select("x");
-			Assert.Null(lst.SelectedItem);
+			Assert.Equal("b", lst.SelectedItem);
 
 			// "c" scrolled the window down one row, so the top row now shows "b".
 			lst.SelectedIndex = 2;

@@ -114,15 +114,20 @@ namespace Controls
         }
 
         /// <summary>
-        /// Selects the given item; an item not in the list clears the selection.
+        /// Selects the given item; null clears the selection and an item not in the list leaves it
+        /// as it is.
         /// </summary>
         public override void Select(object obj)
         {
-            SelectedIndex = (obj == null) ? -1 : Items.IndexOf(obj);
+            if (obj == null)
+                SelectedIndex = -1;
+            else if (Items.Contains(obj))
+                SelectedIndex = Items.IndexOf(obj);
         }
 
         /// <summary>
-        /// Selects the first item shown with the given text.
+        /// Selects the first item shown with the given text; no match leaves the selection as it
+        /// is.
         /// </summary>
         public override void Select(string text)
         {
@@ -134,7 +139,6 @@ namespace Controls
                     return;
                 }
             }
-            SelectedIndex = -1;
         }
 
         /// <summary>

@@ -44,6 +44,9 @@ namespace MelmeZo
 			this.WindowState = FormWindowState.Normal;
 			this.Opacity = 1;
 			this.Show();
+			// Mono shows a window that started minimized at the size it last had there, which
+			// may be the one Runtime.Load set.
+			this.Bounds = bounds;
 			Environment.Log("Started " + this.Bounds);
 		}
 
