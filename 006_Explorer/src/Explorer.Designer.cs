@@ -79,7 +79,7 @@ namespace Explorer
             // 
             this.pnlTab.Background = global::Explorer.Properties.Resources.nav_left_green;
             this.pnlTab.BackgroundImageLayout = System.Windows.Forms.ImageLayout.None;
-            this.pnlMain.SetDocking(this.pnlTab, MelmeZo.Controls.Panel.DOCK.Right);
+            this.pnlMain.SetDocking(this.pnlTab, MelmeZo.Controls.Panel.DOCK.PrevControl);
             this.pnlMain.SetFaktor(this.pnlTab, 0.08);
             this.pnlTab.Location = new System.Drawing.Point(771, 0);
             this.pnlTab.Name = "pnlTab";

@@ -522,6 +522,7 @@ namespace Explorer
                 case MESSAGES.ACTION_NEW_FOLDER: _CreateDirectory(); break;
                 case MESSAGES.ACTION_COPY: _Copy(); break;
                 case MESSAGES.ACTION_MOVE: _Move(); break;
+                case MESSAGES.USER_RIGHT_CLICK:
                 case MESSAGES.ACTION_CONTEXT_MENU: _ShowContextMenu(); break;
             }
 

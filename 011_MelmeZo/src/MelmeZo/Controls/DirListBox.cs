@@ -95,6 +95,12 @@ namespace MelmeZo.Controls
             this.lstDir.Click += new System.EventHandler( Me_Click );
             this.lstDir.SelectedIndexChanged += new System.EventHandler(
                 lstDir_SelectedIndexChanged );
+            // The inner list fills this control and holds the focus, so its keys and clicks are
+            // passed on here; Tab stays a key of the list instead of moving the focus.
+            this.lstDir.PreviewKeyDown += ( sender, e ) => e.IsInputKey |= e.KeyCode == Keys.Tab;
+            this.lstDir.KeyDown += ( sender, e ) => this.OnKeyDown( e );
+            this.lstDir.KeyUp += ( sender, e ) => this.OnKeyUp( e );
+            this.lstDir.MouseClick += ( sender, e ) => this.OnMouseClick( e );
         }
 
         /* New methods */
@@ -118,7 +124,7 @@ namespace MelmeZo.Controls
             if( e.Button == MouseButtons.Right )
                 Message.PostMessage( this, Message.MESSAGES.USER_RIGHT_CLICK );
             base.OnMouseClick( e ); }
-        public virtual bool OnMessage( Message.MSG msg ) { return true; }
+        public virtual bool OnMessage( Message.MSG msg ) { return false; }
 
         public void Search( string initialText, bool caseSensitive ) { this.lstDir.Search( initialText, caseSensitive ); }
         public bool IsFiltered() { return this.lstDir.IsFiltered; }
