@@ -113,4 +113,20 @@ public class IBusTests
 		Assert.Equal(new[] { "50 04 68 32 11 1F", "MFL - Steering wheel", "Radio", "32 11" }, new[] { frame.CodeString, frame.DataSender, frame.DataReceiver, frame.Data });
 		Assert.Empty(other.Got.OfType<MSG_CODE>());
 	}
+
+	[Fact]
+	public void TesterLogsFramesNewestFirstButNotThoseOfAnIgnoredSender()
+	{
+		MelmeZo.Forms.Component tester = TestRuntime.Run(() => Components.Load("IBusTester.IBusTester", false));
+		// The knob: Logging on, then Ignore Sender and its fifth entry, Navigation Unit.
+		TestRuntime.Post(MESSAGES.USER_LEFT, MESSAGES.USER_CLICK, MESSAGES.USER_LEFT, MESSAGES.USER_CLICK,
+			MESSAGES.USER_LEFT, MESSAGES.USER_LEFT, MESSAGES.USER_LEFT, MESSAGES.USER_LEFT, MESSAGES.USER_CLICK);
+		Read("68 04 18 01 00 75", "3B 05 80 41 05 01 FB", "50 04 68 3B 01 06");
+		MelmeZo.Controls.ListBox log = (MelmeZo.Controls.ListBox)tester.GetType().GetField("lstLog", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(tester);
+		string[] rows = TestRuntime.Run(() => log.Items.Select(i => ((MelmeZo.Controls.ListBox.ListBoxItem)i).Text).ToArray());
+		TestRuntime.Run(() => { tester.Close(); tester.Close(); });    // the first only hides it while logging
+		Assert.Equal(2, rows.Length);
+		Assert.EndsWith(" MFL - Steering wheel->Radio", rows[0]);
+		Assert.EndsWith(" Radio->CD-Changer", rows[1]);
+	}
 }
