@@ -210,6 +210,8 @@ namespace MelmeZo
                 Close();
                 GC.Collect();
                 Application.Exit();
+                // On Mono this Exit, inside the dialog's own loop, does not end the outer loop.
+                System.Environment.Exit(System.Environment.ExitCode);
             }
             Invalidate();
         }
