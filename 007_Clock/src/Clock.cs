@@ -20,13 +20,13 @@ namespace Clock {
         }
 
         /// <summary>
-        /// Builds the fixed layout that UpdateTime depends on: a separator line at index 0, the
+        /// Builds the fixed layout that UpdateTime depends on: the back item at index 0, the
         /// date at 1 and the time at 2.
         /// </summary>
         private void InitList() {
             this.lstMain.Items.Clear();
             DateTime myNow = WindowsTime.Now;
-            this.lstMain.Items.Add(new MelmeZo.Menu.MenuItem(MelmeZo.Menu.MENUITEM_TYP.LINE));
+            this.lstMain.Items.Add(new MelmeZo.Menu.MenuItem(MelmeZo.Menu.MENUITEM_TYP.BACK));
             MelmeZo.Menu.MenuItem myDate = new MelmeZo.Menu.MenuItem("Set date");
             myDate.Data.Add(new Date(myNow));
             this.lstMain.Items.Add(myDate);
