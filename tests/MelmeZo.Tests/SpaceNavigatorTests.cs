@@ -52,7 +52,7 @@ public class SpaceNavigatorTests
 		return TestRuntime.Run(() =>
 		{
 			MelmeZo.Menu.Items = new List<MelmeZo.Menu.MenuItem>(items);
-			Components.Loaded["PrireVia.MainMenu"].Close();
+			Components.Load("PrireVia.MainMenu", true).Close();
 			MelmeZo.Controls.Menu menu = (MelmeZo.Controls.Menu)Components.Load("PrireVia.MainMenu").Controls.Find("lstMenu", true)[0];
 			menu.SelectedIndex = 0;
 			return menu;
