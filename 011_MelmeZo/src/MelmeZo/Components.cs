@@ -151,7 +151,7 @@ namespace MelmeZo
         {
             get
             {
-                if (mCurrentComponent == null || mCurrentComponent.IsDisposed)
+                if (mCurrentComponent == null || mCurrentComponent.IsDisposed || !mCurrentComponent.Visible)
                 {
                     mCurrentComponent = null;
                 }
