@@ -253,6 +253,9 @@ namespace Controls
                     RaiseClick();
                 }
             }
+            // A right click stands for the Apps key.
+            if (e.Button == MouseButtons.Right)
+                MelmeZo.Message.PostMessage(this, MelmeZo.Message.MESSAGES.USER_RIGHT_CLICK);
             base.OnMouseClick(e);
         }
 

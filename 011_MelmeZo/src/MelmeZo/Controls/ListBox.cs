@@ -380,9 +380,8 @@ namespace MelmeZo.Controls
             public ColorListItem(string name, string color)
                 : base(name)
             {
-                // An unknown colour name gives a colour whose ARGB values are all zero, not an
-                // exception.
-                Color = Color.FromName(color);
+                // The colour is a known name or an HTML code such as "#BC8F8F".
+                Color = ColorTranslator.FromHtml(color);
             }
         }
 

@@ -155,14 +155,15 @@ namespace MelmeZo.Forms
         }
 
         /// <summary>
-        /// Returns true only for a click, which closes the dialog. Left and right move focus to any
-        /// control, not just tab stops, and wrap at either end, then return false.
+        /// Returns true only for a click or a right click, which close the dialog. Left and right
+        /// move focus to any control, not just tab stops, and wrap at either end, then return false.
         /// </summary>
         public virtual bool OnMessage(Message.MSG msg)
         {
             switch (msg.Msg)
             {
                 case Message.MESSAGES.USER_CLICK:
+                case Message.MESSAGES.USER_RIGHT_CLICK:
                     Close();
                     return true;
                 case Message.MESSAGES.USER_LEFT:

@@ -21,6 +21,7 @@ namespace MelmeZo.Forms
         private List<object> mPossibilities = null;
         private TextChangedHandler mTextChanged = null;
         private bool mfCaseSensitive = false;
+        private bool mfReturnDown = false;
 
         public KeyboardDialog()
         {
@@ -127,19 +128,38 @@ namespace MelmeZo.Forms
             Close();
         }
 
+        protected override void OnKeyDown(KeyEventArgs e)
+        {
+            base.OnKeyDown(e);
+            if (e.KeyCode == Keys.Return)
+                mfReturnDown = true;
+        }
+
         /// <summary>
-        /// Typed characters are added, Backspace removes the last one, Return confirms and Escape
-        /// cancels.
+        /// Return confirms when it is let go, and only when it was also pressed here: the key-up
+        /// of a Return that opened this dialog is swallowed, so it cannot press a button.
+        /// </summary>
+        protected override void OnKeyUp(KeyEventArgs e)
+        {
+            base.OnKeyUp(e);
+            if (e.KeyCode == Keys.Return)
+            {
+                e.Handled = true;
+                if (mfReturnDown)
+                {
+                    DialogResult = DialogResult.OK;
+                    Close();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Typed characters are added, Backspace removes the last one and Escape cancels.
         /// </summary>
         protected override void OnKeyPress(KeyPressEventArgs e)
         {
             base.OnKeyPress(e);
-            if (e.KeyChar == '\r')
-            {
-                DialogResult = DialogResult.OK;
-                Close();
-            }
-            else if (e.KeyChar == (char)Keys.Escape)
+            if (e.KeyChar == (char)Keys.Escape)
             {
                 DialogResult = DialogResult.Cancel;
                 Close();
