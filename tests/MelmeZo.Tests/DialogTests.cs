@@ -27,6 +27,20 @@ public class DialogTests
 	}
 
 	[Fact]
+	public void OpenDirDialogConfirmsThroughItsNestedMenuAndCancelsToEmpty()
+	{
+		string music = System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyMusic);
+		var chosen = TestRuntime.Open(() => MelmeZo.Forms.OpenDirDialog.Show(music));
+		TestRuntime.Post(MESSAGES.SELECT_BUTTON);
+		TestRuntime.Post(MESSAGES.USER_LEFT, MESSAGES.USER_LEFT, MESSAGES.USER_CLICK);
+		Assert.Equal(music, TestRuntime.Result(chosen));
+
+		var cancelled = TestRuntime.Open(() => MelmeZo.Forms.OpenDirDialog.Show(music));
+		TestRuntime.Post(MESSAGES.USER_RIGHT_CLICK);
+		Assert.Equal("", TestRuntime.Result(cancelled));
+	}
+
+	[Fact]
 	public void CrashLogIsWrittenToTheUsersLogFolder()
 	{
 		string log = Path.Combine(TestRuntime.PersonalPath, "log");
