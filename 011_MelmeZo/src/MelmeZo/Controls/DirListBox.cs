@@ -95,12 +95,11 @@ namespace MelmeZo.Controls
             this.lstDir.Click += new System.EventHandler( Me_Click );
             this.lstDir.SelectedIndexChanged += new System.EventHandler(
                 lstDir_SelectedIndexChanged );
-            // The inner list fills this control and holds the focus, so its keys and clicks are
-            // passed on here; Tab stays a key of the list instead of moving the focus.
+            // The inner list holds the focus, so its keys are passed on here; Tab stays a key of
+            // the list instead of moving the focus.
             this.lstDir.PreviewKeyDown += ( sender, e ) => e.IsInputKey |= e.KeyCode == Keys.Tab;
             this.lstDir.KeyDown += ( sender, e ) => this.OnKeyDown( e );
             this.lstDir.KeyUp += ( sender, e ) => this.OnKeyUp( e );
-            this.lstDir.MouseClick += ( sender, e ) => this.OnMouseClick( e );
         }
 
         /* New methods */
