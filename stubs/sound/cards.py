@@ -51,5 +51,7 @@ def find(cards, num):
 
 
 def save(lines):
-    with open(PATH, "w") as f:
+    """Replaces the file in one step, so a reader never sees it half written."""
+    with open(PATH + ".new", "w") as f:
         f.write("\n".join(lines) + "\n")
+    os.replace(PATH + ".new", PATH)

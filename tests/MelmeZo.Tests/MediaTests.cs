@@ -76,9 +76,9 @@ public class MediaTests : IDisposable
 
 	/// <summary>
 	/// Plays a 6 s tone with mplayer's PCM output into a pipe, calls change once the first second
-	/// is read, and returns the loudest sample of the first and of the last second.
+	/// is read, waits for the end, and returns the loudest sample of the first and of the last second.
 	/// </summary>
-	static int[] Loudness(Action<string> play, Action change)
+	static int[] Loudness(Action<string> play, Func<bool> alive, Action change)
 	{
 		string wav = Wav(6, 44100), pipe = Path.Combine(Dir, "out.pcm");
 		File.Delete(pipe);
@@ -99,6 +99,7 @@ public class MediaTests : IDisposable
 			}
 		});
 		Assert.True(read.Wait(30000), "no sound came out");
+		WaitFor(() => !alive());
 		byte[] b = read.Result;
 		Func<int, int> peak = start => Enumerable.Range(0, 44100).Max(i => Math.Abs((int)BitConverter.ToInt16(b, start + 2 * i)));
 		return new int[] { peak(44), peak(b.Length - 88200) };
@@ -157,7 +158,7 @@ public class MediaTests : IDisposable
 	public void VolumeReachesThePlayer()
 	{
 		MPlayer mp = null;
-		int[] peaks = Loudness(f => { mp = new MPlayer(); mp.Play(f); }, () => mp.Volume = 20);
+		int[] peaks = Loudness(f => { mp = new MPlayer(); mp.Play(f); }, () => mp.IsAlive, () => mp.Volume = 20);
 		TestRuntime.Run(mp.Dispose);
 		Assert.Equal(20, mp.Volume);
 		Assert.InRange(peaks[1], peaks[0] / 10, peaks[0] / 3);
@@ -261,7 +262,7 @@ public class MediaTests : IDisposable
 		a.Volume = 100;
 		try
 		{
-			int[] peaks = Loudness(a.Play, () => TestRuntime.Post(Enumerable.Repeat(MESSAGES.AUDIO_VOL_DOWN, 10).ToArray()));
+			int[] peaks = Loudness(a.Play, () => a.IsAlive, () => TestRuntime.Post(Enumerable.Repeat(MESSAGES.AUDIO_VOL_DOWN, 10).ToArray()));
 			Assert.InRange(peaks[1], peaks[0] * 4 / 10, peaks[0] * 6 / 10);
 		}
 		finally
