@@ -38,6 +38,15 @@ public class ClockTests
 		TestRuntime.Run(() => { lst.SelectedIndex = row; lst.OnMessage(new MSG(null, MESSAGES.USER_CLICK)); });
 	}
 
+	/// <summary>Waits for the next menu of the chain to open and posts the keys to it.</summary>
+	static Dialog Pick(Dialog last, params MESSAGES[] keys)
+	{
+		Dialog dlg = null;
+		Car.Until(() => (dlg = Dialog.CurrentDialog) != null && dlg != last && dlg.Visible);
+		TestRuntime.Post(keys);
+		return dlg;
+	}
+
 	static string Row(MelmeZo.Controls.Menu lst, int row)
 	{
 		return TestRuntime.Run(() => lst.Items[row].Data[0].ToString());
@@ -75,16 +84,13 @@ public class ClockTests
 
 		// The year after this one, then this month and this day.
 		var set = TestRuntime.Open(() => { Click(lst, 1); return 0; });
-		TestRuntime.Post(MESSAGES.USER_LEFT, MESSAGES.USER_CLICK);
-		TestRuntime.Post(MESSAGES.USER_CLICK);
-		TestRuntime.Post(MESSAGES.USER_CLICK);
+		Pick(Pick(Pick(null, MESSAGES.USER_LEFT, MESSAGES.USER_CLICK), MESSAGES.USER_CLICK), MESSAGES.USER_CLICK);
 		TestRuntime.Result(set);
 		DateTime d = TestRuntime.Run(() => Listener.Got.NewDate);
 		Assert.Equal(DateTime.Now.Year + 1, d.Year);
 
 		set = TestRuntime.Open(() => { Click(lst, 2); return 0; });
-		TestRuntime.Post(MESSAGES.USER_CLICK);
-		TestRuntime.Post(MESSAGES.USER_CLICK);
+		Pick(Pick(null, MESSAGES.USER_CLICK), MESSAGES.USER_CLICK);
 		TestRuntime.Result(set);
 		DateTime t = TestRuntime.Run(() => Listener.Got.NewTime);
 
