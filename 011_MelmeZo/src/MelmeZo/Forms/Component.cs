@@ -141,6 +141,9 @@ namespace MelmeZo.Forms {
             // before disposing.
             Save();
             Runtime.DeleteState(this, "TrayIcon");
+            // As in Hide, the focus moves on, so the keys reach the screen shown again.
+            if (this.ContainsFocus && this.Parent != null)
+                this.Parent.SelectNextControl(this, true, true, true, true);
             base.Dispose();
         }
 
