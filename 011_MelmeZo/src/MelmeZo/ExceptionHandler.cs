@@ -206,8 +206,9 @@ namespace MelmeZo
                 // The timer is stopped first so no further tick runs while the forms are closing.
                 tmrRestart.Stop();
                 System.Environment.ExitCode = 0;
-                Runtime.Form.Close();
+                // The dialog closes first: on Mono the main form does not close while it is open.
                 Close();
+                Runtime.Form.Close();
                 GC.Collect();
                 Application.Exit();
                 // On Mono this Exit, inside the dialog's own loop, does not end the outer loop.
