@@ -26,7 +26,7 @@ public class PrireViaTests
 	}
 
 	[Fact]
-	public void SkinListSelectsByTextKeysAndClickInItsScrolledWindow()
+	public void SkinListSelectsByTextKeysAndClickInItsScrolledWindowAndClicksOnlyWithARowChosen()
 	{
 		TestRuntime.Run(() =>
 		{
@@ -36,8 +36,14 @@ public class PrireViaTests
 			int clicks = 0;
 			lst.Click += (s, e) => clicks++;
 
+			// Before a row is chosen neither Return nor the car's click clicks.
+			lst.Key(Keys.Return);
+			lst.OnMessage(new MSG(null, MESSAGES.USER_CLICK));
+			Assert.Equal(0, clicks);
 			lst.Select("c");
 			Assert.Equal(2, lst.SelectedIndex);
+			lst.Key(Keys.Return);
+			Assert.Equal(1, clicks);
 			lst.Key(Keys.Down);
 			Assert.Equal("c", lst.SelectedItem);
 			lst.Key(Keys.Up);
@@ -49,9 +55,9 @@ public class PrireViaTests
 			lst.SelectedIndex = 2;
 			lst.Press(50, 25);
 			Assert.Equal("b", lst.SelectedItem);
-			Assert.Equal(1, clicks);
+			Assert.Equal(2, clicks);
 			lst.Press(50, 200);
-			Assert.Equal(1, clicks);
+			Assert.Equal(2, clicks);
 		});
 	}
 

@@ -266,8 +266,20 @@ namespace Controls
             return base.IsInputKey(keyData);
         }
 
+        /// <summary>
+        /// A click with no row selected is taken here, so no screen gets a click without a row.
+        /// </summary>
+        public override bool OnMessage(MelmeZo.Message.MSG msg)
+        {
+            if (msg.Msg == MelmeZo.Message.MESSAGES.USER_CLICK && SelectedItem == null)
+                return true;
+            return base.OnMessage(msg);
+        }
+
         protected override void OnKeyDown(KeyEventArgs e)
         {
+            if (e.KeyCode == Keys.Return && SelectedItem == null)
+                return;
             if (e.KeyCode == Keys.Down)
                 SelectNext();
             if (e.KeyCode == Keys.Up)
