@@ -8,6 +8,13 @@ namespace MelmeZo.Forms
     /// </summary>
     public class MessageBox : Dialog
     {
+        private bool mfReturnDown = false;
+
+        public MessageBox()
+        {
+            KeyPreview = true;
+        }
+
         public static DialogResult Show(string text)
         {
             return Show(text, MessageBoxButtons.OK);
@@ -22,6 +29,24 @@ namespace MelmeZo.Forms
         public virtual DialogResult ShowDialog(string Text, MessageBoxButtons DialogButtons)
         {
             return DialogResult.Cancel;
+        }
+
+        protected override void OnKeyDown(KeyEventArgs e)
+        {
+            base.OnKeyDown(e);
+            if (e.KeyCode == Keys.Return)
+                mfReturnDown = true;
+        }
+
+        /// <summary>
+        /// The key-up of a Return that opened this box is swallowed, so it cannot press a button;
+        /// a Return pressed here reaches the button.
+        /// </summary>
+        protected override void OnKeyUp(KeyEventArgs e)
+        {
+            base.OnKeyUp(e);
+            if (e.KeyCode == Keys.Return && !mfReturnDown)
+                e.Handled = true;
         }
     }
 }
