@@ -61,7 +61,12 @@ namespace MelmeZo.Forms
             {
                 dlg.lblTitle.Text = Language.GetString("Select file...") + " " + pattern;
                 dlg.lstFiles.SearchPattern = string.IsNullOrEmpty(pattern) ? "*.*" : pattern;
-                dlg.lstFiles.CurrentDirectory = string.IsNullOrEmpty(dir) ? System.Environment.CurrentDirectory : dir;
+                // A folder that does not exist starts in its nearest existing parent, else in the
+                // user's home.
+                string start = string.IsNullOrEmpty(dir) ? System.Environment.CurrentDirectory : dir;
+                while (!string.IsNullOrEmpty(start) && !System.IO.Directory.Exists(start))
+                    start = System.IO.Path.GetDirectoryName(start);
+                dlg.lstFiles.CurrentDirectory = string.IsNullOrEmpty(start) ? System.Environment.GetFolderPath(System.Environment.SpecialFolder.UserProfile) : start;
                 if (!string.IsNullOrEmpty(value))
                     dlg.lstFiles.Select(System.IO.Path.GetFileName(value));
 
