@@ -119,6 +119,11 @@ namespace Config
 				}
 			}
 
+			// The current skin's colours, fonts and background are listed as a component's are.
+			ListViewItem skin = new ListViewItem(MelmeZo.Skin.Current.GetType().FullName, MelmeZo.Skin.Current);
+			if (skin.Editable)
+				lsvComponents.Items.Add(new MenuItem(skin));
+
 			lsvComponents.Refresh();
 		}
 
@@ -140,6 +145,8 @@ namespace Config
 					{
 						MelmeZo.Components.Loaded[(string)mCurrentComponent.Key].OnConfigChanged(new EventArgs());
 					}
+					else if (mCurrentComponent.ConfigElements == MelmeZo.Skin.Current.Config)
+						MelmeZo.Skin.Current.OnConfigChanged(new EventArgs());
 
 					// Rebuilds the top-level list, replacing the element items.
 					this.OnLoad(null);

@@ -72,6 +72,8 @@ namespace PrireVia
         else
         if (lstContext.SelectedItem is FontStyleItem)
           ((FontStyleItem)lstContext.SelectedItem).Edit();
+      // The edited value shows at once.
+      lstContext.Refresh();
     }
 
     protected override void OnPaint(System.Windows.Forms.PaintEventArgs e)
