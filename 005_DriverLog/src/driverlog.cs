@@ -70,15 +70,17 @@ namespace DriverLog
             // BookLoad finds a file only when it is given the same date and time strings that
             // BookSave used to write it. A short date such as 12/13/2026 would name folders, so
             // its slashes become dashes.
-            return "mFields.zielort1 am " + Datum.Replace('/', '-') + " um " + Time + " Uhr.xml";
+            return mFields["target"].Text + " am " + Datum.Replace('/', '-') + " um " + Time + " Uhr.xml";
         }
 
+        // The logbooks and daten.xml share the folder of the settings, whose name is lower-cased;
+        // two folder names that differ only in case are mixed up under MONO_IOMAP.
         public void BookLoad(string Datum, string Time)
         {
             {
                 object obj1 = SFBook;
                 MelmeZo.Runtime.DeSerializeObject(ref obj1,
-                                                    base.AssemblyName,
+                                                    base.AssemblyName.ToLower(),
                                                     BookFile(Datum, Time));
                 SFBook = (SerializableDictionary<string, string>)obj1;
             }
@@ -87,6 +89,9 @@ namespace DriverLog
         public void BookSave()
         {
             {
+                // The trip's fields go into the book before it is written.
+                foreach (string field in new string[] { "date", "target", "issue", "aktdist", "kmstart", "kmtarget", "meet", "driver" })
+                    SFBook[field] = mFields[field].Text;
                 object obj1 = SFBook;
                 string Datum, Time;
                 Datum = DateTime.Now.Date.ToShortDateString();
@@ -94,7 +99,7 @@ namespace DriverLog
                 // file names. Parts are not zero-padded, so 9:05:03 becomes 9'5'3.
                 Time = DateTime.Now.TimeOfDay.Hours.ToString() + "'" + DateTime.Now.TimeOfDay.Minutes.ToString() + "'" + DateTime.Now.TimeOfDay.Seconds.ToString();
                 MelmeZo.Runtime.SerializeObject(ref obj1,
-                                                    base.AssemblyName,
+                                                    base.AssemblyName.ToLower(),
                                                     BookFile(Datum, Time));
             }
         }
@@ -104,7 +109,7 @@ namespace DriverLog
             {
                 object obj1 = SFDaten;
                 MelmeZo.Runtime.DeSerializeObject(ref obj1,
-                                                    base.AssemblyName,
+                                                    base.AssemblyName.ToLower(),
                                                     "daten.xml");
                 SFDaten = (SerializableDictionary<string, string>)obj1;
             }
@@ -115,7 +120,7 @@ namespace DriverLog
             {
                 object obj1 = SFDaten;
                 MelmeZo.Runtime.SerializeObject(ref obj1,
-                                                    base.AssemblyName,
+                                                    base.AssemblyName.ToLower(),
                                                     "daten.xml");
             }
         }
@@ -123,6 +128,11 @@ namespace DriverLog
         public DriverLog()
         {
             InitializeComponent();
+
+            // The home and business addresses that Heimat and Geschäft take as the target; they
+            // are set in Config -> Components.
+            Config.Add(new MelmeZo.Config.StringConfigElement() { Key = "HOME", Name = "Heimat", Editable = true });
+            Config.Add(new MelmeZo.Config.StringConfigElement() { Key = "BUSINESS", Name = "Geschäft", Editable = true });
           
             // Index 0 is the back item and index 1 the separator, so entries start at index 2:
             // info=2, input=3, run=4, save=5. The click handlers test these exact indices, so
@@ -228,7 +238,7 @@ namespace DriverLog
                     calcStr = calcStr * -1;
                 }
                 dintStrecke = dintStrecke + calcStr;
-                mFields["aktdist"].Text = dintStrecke.ToString();
+                mFields["aktdist"].Text = Math.Round(dintStrecke, 1).ToString();
             }
         }
 
@@ -370,6 +380,23 @@ namespace DriverLog
                 drveingabe.Visible = false;
             }
 
+            // Zielort opens the target list; every other row takes its value from the keyboard, the
+            // km rows digits only, and shows it in its Info row too.
+            if (drveingabe.SelectedIndex.Equals(4))
+            {
+                mainTargets.Visible = true;
+                drveingabe.Visible = false;
+            }
+            else if (drveingabe.SelectedIndex >= 2)
+            {
+                string[] fields = { "driverin", "startin", null, "issuein", "meetin", "startkmin", "targetkmin" };
+                string[] infos = { "driver", null, null, "issue", "meet", "kmstart", "kmtarget" };
+                int row = drveingabe.SelectedIndex - 2;
+                mFields[fields[row]].Text = KeyboardDialog.Show(row >= 5 ? strNumbers : strText);
+                if (infos[row] != null)
+                    mFields[infos[row]].Text = mFields[fields[row]].Text;
+            }
+
             drveingabe.Refresh();
         }
 
@@ -395,7 +422,7 @@ namespace DriverLog
 
             if (mainTargets.SelectedIndex.Equals(4))
             {
-                mFields["home"].Text = "in Config eingeben! //ToDo!!";
+                mFields["home"].Text = ((MelmeZo.Config.StringConfigElement)Config["HOME"]).Value;
                 mFields["target"].Text = mFields["home"].Text;
                 drvlogMain.Visible = true;
                 mainTargets.Visible = false;
@@ -403,7 +430,7 @@ namespace DriverLog
 
             if (mainTargets.SelectedIndex.Equals(5))
             {
-                mFields["bigb"].Text = "in Config eingeben! //ToDo!!";
+                mFields["bigb"].Text = ((MelmeZo.Config.StringConfigElement)Config["BUSINESS"]).Value;
                 mFields["target"].Text = mFields["bigb"].Text;
                 drvlogMain.Visible = true;
                 mainTargets.Visible = false;

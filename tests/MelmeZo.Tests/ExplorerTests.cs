@@ -60,7 +60,7 @@ public class ExplorerTests : IDisposable
 	}
 
 	/// <summary>Types into the keyboard dialog and confirms with Return.</summary>
-	static void Type(string keys)
+	internal static void Type(string keys)
 	{
 		TestRuntime.Run(() =>
 		{
