@@ -128,6 +128,19 @@ public class MediaTests : IDisposable
 	}
 
 	[Fact]
+	public void EachEntryOfAPlaylistReportsItsOwnLength()
+	{
+		string list = Path.Combine(Dir, "two.m3u");
+		File.WriteAllText(list, Wav(2, 8000) + "\n" + Wav(30, 8000) + "\n");
+		MPlayer mp = Playing(p => p.PlayList(list));
+		try
+		{
+			WaitFor(() => Seconds(mp.TimeLength) == 30 && mp.BalanceTime.Ticks > 0);
+		}
+		finally { TestRuntime.Run(mp.Dispose); }
+	}
+
+	[Fact]
 	public void PauseContinueSpoolRestartAndStopDriveThePlayer()
 	{
 		MPlayer mp = Playing(p => p.Play(Wav(60, 8000)));
@@ -256,13 +269,13 @@ public class MediaTests : IDisposable
 	}
 
 	[Fact]
-	public void VolumeMessagesScaleThePlayingVolume()
+	public void AnAudioPlaysAtFullVolumeAndVolumeMessagesScaleIt()
 	{
 		Audio a = new Audio();
-		a.Volume = 100;
 		try
 		{
 			int[] peaks = Loudness(a.Play, () => a.IsAlive, () => TestRuntime.Post(Enumerable.Repeat(MESSAGES.AUDIO_VOL_DOWN, 10).ToArray()));
+			Assert.InRange(peaks[0], 9000, 10000);
 			Assert.InRange(peaks[1], peaks[0] * 4 / 10, peaks[0] * 6 / 10);
 		}
 		finally

@@ -648,6 +648,10 @@ namespace MelmeZo.Media
 				Volume = Volume;
 			}
 
+			// Each entry of a playlist starts with "Playing <file>." and has a length of its own.
+			if (e.Data.StartsWith("Playing "))
+				mTimeLength = new DateTime();
+
 			// The length is requested again on every output line until an answer gives a non-zero
 			// length; a stream that reports length 0 keeps triggering this query.
 			if (mTimeLength.Ticks == 0)

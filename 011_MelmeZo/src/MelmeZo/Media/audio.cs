@@ -21,7 +21,7 @@ namespace MelmeZo.Media {
         /// <summary>
         /// Last volume set through Volume; each new player starts with it.
         /// </summary>
-        int miVolume = 0;
+        int miVolume = 100;
         /// <summary>
         /// True when AudioManager paused a player that was playing. It lets AudioManager's continue
         /// resume only what it paused itself.
