@@ -197,6 +197,8 @@ namespace Config
                 {
                     Close();
                     MelmeZo.Runtime.SaveMenu();
+                    // The skin's start component reads the saved menu again, as when it loads.
+                    MelmeZo.Components.Load(MelmeZo.Skin.Current.GetStartComponent().FullName, true).OnLoaded(new EventArgs());
                 }
                 else
                 {

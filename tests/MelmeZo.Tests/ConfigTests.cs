@@ -93,24 +93,32 @@ public class ConfigTests
 	}
 
 	[Fact]
-	public void MenuEditorEmptiesAnEntryAndBackSavesItAsASeparator()
+	public void MenuEditorEmptiesAndDeletesEntriesAndBackSavesAndShowsTheMenu()
 	{
 		TestRuntime.Run(() => MelmeZo.Menu.Items = new System.Collections.Generic.List<MelmeZo.Menu.MenuItem>
 		{
 			new MelmeZo.Menu.MenuItem("Tools", "Config.Tools", false),
 			new MelmeZo.Menu.MenuItem("Wlan", "Config.Wlan", false),
+			new MelmeZo.Menu.MenuItem("Position", "Config.Position", false),
 		});
 		Open("Config.Menu");
 		Click("Tools");
 		Click("Empty");
+		Click("Wlan");
+		Click("Delete");
+		// Yes has the focus in the confirm box.
+		Car.Until(() => MelmeZo.Forms.Dialog.CurrentDialog is MelmeZo.Forms.MessageBox && MelmeZo.Forms.Dialog.CurrentDialog.ActiveControl != null);
+		TestRuntime.Post(MESSAGES.USER_CLICK);
+		Car.Until(() => MelmeZo.Menu.Items.Count == 2);
 		Click("Back");
-		Assert.True(MelmeZo.Menu.Items[0].IsSeperator);
 
 		Assert.True(MelmeZo.Menu.Items[0].IsSeperator);
 		Assert.Null(MelmeZo.Menu.Items[0].Component);
 		string saved = File.ReadAllText(PersonalFile("menu.xml"));
 		Assert.Contains("<IsSeperator>true</IsSeperator>", saved);
-		Assert.Contains("<Component>Config.Wlan</Component>", saved);
+		Assert.DoesNotContain("Config.Wlan", saved);
+		Assert.Contains("<Component>Config.Position</Component>", saved);
+		Assert.Equal(MelmeZo.Menu.Items, TestRuntime.Run(() => List(Components.Loaded["PrireVia.MainMenu"]).Items.Cast<MelmeZo.Menu.MenuItem>().ToList()));
 	}
 
 	[Fact]
