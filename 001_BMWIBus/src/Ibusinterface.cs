@@ -440,6 +440,9 @@ namespace BMWIBus
             MelmeZo.Environment.Log("Start Thread: Start searching serial ports");
             while (!mfClosing)
             {
+                // Armed on each pass, so only a pass that a sleep stretched past the deadline
+                // skips the pause below.
+                IsAfterHybernate = false;
                 if (AutoSearchSerialPort || mtSerialPort.Length == 0)
                 {
                     MelmeZo.Environment.Log("Autosearch: On");
