@@ -64,6 +64,7 @@ public class GPSLogTests
 			var save = TestRuntime.Open(() => { select.Select("Save"); select.RaiseClick(); return 0; });
 			TestRuntime.Post(MESSAGES.SELECT_BUTTON);
 			TestRuntime.Post(MESSAGES.USER_LEFT, MESSAGES.USER_LEFT, MESSAGES.USER_CLICK);
+			Car.Until(() => Dialog.CurrentDialog is MessageBox && Dialog.CurrentDialog.ActiveControl != null);
 			TestRuntime.Post(MESSAGES.USER_CLICK);
 			TestRuntime.Result(save);
 		}
