@@ -185,6 +185,19 @@ namespace MelmeZo.Forms
             return (Dialog)Activator.CreateInstance(t != null ? t : fallback);
         }
 
+        /// <summary>
+        /// True once a Return's key-down came to this dialog, so the key-up of the Return that
+        /// opened it can be told apart from one pressed here.
+        /// </summary>
+        protected bool mfReturnDown = false;
+
+        protected override void OnKeyDown(KeyEventArgs e)
+        {
+            base.OnKeyDown(e);
+            if (e.KeyCode == Keys.Return)
+                mfReturnDown = true;
+        }
+
         protected override void OnMouseClick(MouseEventArgs e)
         {
             // A right click is posted as a player message as well as handled normally.

@@ -21,7 +21,6 @@ namespace MelmeZo.Forms
         private List<object> mPossibilities = null;
         private TextChangedHandler mTextChanged = null;
         private bool mfCaseSensitive = false;
-        private bool mfReturnDown = false;
 
         public KeyboardDialog()
         {
@@ -126,13 +125,6 @@ namespace MelmeZo.Forms
             SetText(lstPossibilities.SelectedItem.ToString());
             DialogResult = DialogResult.OK;
             Close();
-        }
-
-        protected override void OnKeyDown(KeyEventArgs e)
-        {
-            base.OnKeyDown(e);
-            if (e.KeyCode == Keys.Return)
-                mfReturnDown = true;
         }
 
         /// <summary>

@@ -8,8 +8,6 @@ namespace MelmeZo.Forms
     /// </summary>
     public class MessageBox : Dialog
     {
-        private bool mfReturnDown = false;
-
         public MessageBox()
         {
             KeyPreview = true;
@@ -29,13 +27,6 @@ namespace MelmeZo.Forms
         public virtual DialogResult ShowDialog(string Text, MessageBoxButtons DialogButtons)
         {
             return DialogResult.Cancel;
-        }
-
-        protected override void OnKeyDown(KeyEventArgs e)
-        {
-            base.OnKeyDown(e);
-            if (e.KeyCode == Keys.Return)
-                mfReturnDown = true;
         }
 
         /// <summary>
