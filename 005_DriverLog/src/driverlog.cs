@@ -380,8 +380,8 @@ namespace DriverLog
                 drveingabe.Visible = false;
             }
 
-            // Zielort opens the target list; every other row takes its value from the keyboard, the
-            // km rows digits only, and shows it in its Info row too.
+            // Zielort opens the target list; every other row edits its value on the keyboard and
+            // shows it in its Info row too.
             if (drveingabe.SelectedIndex.Equals(4))
             {
                 mainTargets.Visible = true;
@@ -392,7 +392,7 @@ namespace DriverLog
                 string[] fields = { "driverin", "startin", null, "issuein", "meetin", "startkmin", "targetkmin" };
                 string[] infos = { "driver", null, null, "issue", "meet", "kmstart", "kmtarget" };
                 int row = drveingabe.SelectedIndex - 2;
-                mFields[fields[row]].Text = KeyboardDialog.Show(row >= 5 ? strNumbers : strText);
+                mFields[fields[row]].Text = KeyboardDialog.Show(mFields[fields[row]].Text);
                 if (infos[row] != null)
                     mFields[infos[row]].Text = mFields[fields[row]].Text;
             }
@@ -414,7 +414,7 @@ namespace DriverLog
             {
                 // Free text from the keyboard becomes the trip target, and the view returns to the
                 // main list.
-                mFields["manuel"].Text = KeyboardDialog.Show(strNumberText);
+                mFields["manuel"].Text = KeyboardDialog.Show(mFields["manuel"].Text);
                 mFields["target"].Text = mFields["manuel"].Text;
                 drvlogMain.Visible = true;
                 mainTargets.Visible = false;

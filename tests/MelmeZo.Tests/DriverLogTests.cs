@@ -77,6 +77,9 @@ public class DriverLogTests
 
 		Car.Click(main, "Eingabe");
 		Enter(input, "Fahrer", "Hans");
+		var cancelled = TestRuntime.Open(() => { input.Select("Fahrer"); input.RaiseClick(); return 0; });
+		TestRuntime.Run(() => Dialog.CurrentDialog.Close());
+		TestRuntime.Result(cancelled);
 		Enter(input, "Start/Km", "12000");
 		Car.Click(input, "Zielort");
 		Enter(targets, "Manuel", "Ulm");
