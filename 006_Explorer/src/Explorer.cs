@@ -401,9 +401,9 @@ namespace Explorer
                 if (!MoveFile(f.FullName, dst)) b = true;
             }
 
-            // Once the children have been moved, this removes the source tree. It runs even when
-            // some children failed to move, and in that case the method still returns false.
-            if (!DeleteDirectory(dir)) b = true;
+            // Once all the children have been moved, this removes the source tree. Where one
+            // failed, the source keeps what is left and the method returns false.
+            if (!b && !DeleteDirectory(dir)) b = true;
 
             return !b;
         }
@@ -451,15 +451,22 @@ namespace Explorer
                 file = System.IO.Path.Combine(dir, file);
                 string d = System.IO.Path.Combine(dir, s);
 
-                if (CurrentListBox.SelectedItem.IsDirectory)
+                try
                 {
-                    Status = MelmeZo.Language.GetString("Rename directory ") + file;
-                    System.IO.Directory.Move(file, d);
+                    if (CurrentListBox.SelectedItem.IsDirectory)
+                    {
+                        Status = MelmeZo.Language.GetString("Rename directory ") + file;
+                        System.IO.Directory.Move(file, d);
+                    }
+                    else
+                    {
+                        Status = MelmeZo.Language.GetString("Rename file ") + file;
+                        System.IO.File.Move(file, d);
+                    }
                 }
-                else
+                catch
                 {
-                    Status = MelmeZo.Language.GetString("Rename file ") + file;
-                    System.IO.File.Move(file, d);
+                    MessageBox.Show("Rename Error");
                 }
 
                 CurrentListBox.Refresh();

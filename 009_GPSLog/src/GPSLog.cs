@@ -213,12 +213,14 @@ namespace GPSLog
                 tKML += string.Join("\n", this.mtGPS.ToArray());
                 tKML +="</coordinates></LineString></Placemark>";
                 tKML += "</Folder></Document></kml>";
-                // WriteAllText replaces a file of the same name. Any failure here is silently
-                // ignored.
+                // WriteAllText replaces a file of the same name. A failure is shown to the user.
                 System.IO.File.WriteAllText(tFile, tKML);
                 MelmeZo.Forms.MessageBox.Show(string.Format(MelmeZo.Language.GetString("File saved as {0}."), tFile));
             }
-            catch { }
+            catch (Exception ex)
+            {
+                MelmeZo.Forms.MessageBox.Show(ex.Message);
+            }
         }
 
         private void lstSelect_Click(object sender, EventArgs e)
@@ -264,8 +266,8 @@ namespace GPSLog
                 string tTemp = this.mtGPS[this.mtGPS.Count - 1];
                 string[] tCoord = tTemp.Split(',');
                 // The pieces are already strings, so the numeric format leaves them as they are.
-                // The latitude piece keeps the space that followed the comma.
-                this.mtMarker.Add(new MelmeZo.Config.StringDictionaryConfigElement.ValueItem(DateTime.Now.ToString("u"), string.Format(CultureInfo.InvariantCulture,"{0:##.########}, {1:##.########}, 0",tCoord[0], tCoord[1])));
+                // The latitude piece loses the space that followed the comma.
+                this.mtMarker.Add(new MelmeZo.Config.StringDictionaryConfigElement.ValueItem(DateTime.Now.ToString("u"), string.Format(CultureInfo.InvariantCulture,"{0:##.########}, {1:##.########},0",tCoord[0], tCoord[1].Trim())));
             }
             this.mStartStop.Text = "Start";                       
             this.lstSelect.Refresh();

@@ -218,4 +218,35 @@ public class CoreTests
 		Assert.Equal("b", current["B"].Value);
 		Assert.False(current.Contains("C"));
 	}
+
+	[Fact]
+	public void LanguageFileIsFoundByItsCodeInAnyCase()
+	{
+		string dir = Path.Combine(TestRuntime.Home, "languages-fr");
+		Directory.CreateDirectory(dir);
+		File.WriteAllText(Path.Combine(dir, "fr.xml"), "<install type=\"language\" language=\"FR\"><string name=\"Yes\">Oui</string></install>");
+		TestRuntime.Run(() => typeof(Language).GetMethod("ReadDirectoryForLanguageFile", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
+			.Invoke(null, new object[] { new DirectoryInfo(dir) }));
+		Assert.Equal("Oui", Language.GetString("FR", "Yes"));
+	}
+
+	public class ProbeSkin : Skin { }
+
+	[Fact]
+	public void UnloadingTheCurrentSkinsTypeClosesIt()
+	{
+		System.Reflection.FieldInfo current = typeof(Skin).GetField("mCurrentSkin", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+		TestRuntime.Run(() =>
+		{
+			object skin = current.GetValue(null);
+			Skin.Add(typeof(ProbeSkin).Assembly.Location, typeof(ProbeSkin).FullName, typeof(ProbeSkin));
+			current.SetValue(null, new ProbeSkin());
+			try
+			{
+				Skin.Unload(typeof(ProbeSkin));
+				Assert.Null(current.GetValue(null));
+			}
+			finally { current.SetValue(null, skin); }
+		});
+	}
 }

@@ -71,9 +71,13 @@ public class ExplorerTests : IDisposable
 		});
 	}
 
+	/// <summary>Answers a message box once it is up and ready for the keys.</summary>
 	static void Yes()
 	{
+		Form box = null;
+		Car.Until(() => (box = Dialog.CurrentDialog) is MelmeZo.Forms.MessageBox && box.Visible && box.ActiveControl != null);
 		TestRuntime.Post(MESSAGES.USER_CLICK);
+		Car.Until(() => !box.Visible);
 	}
 
 	void Select(string name)
@@ -145,6 +149,20 @@ public class ExplorerTests : IDisposable
 		Key(dlb1, Keys.F6, Yes);
 		Assert.False(Directory.Exists(Path.Combine(A, "sub")));
 		Assert.True(File.Exists(Path.Combine(B, "sub", "s.txt")));
+	}
+
+	[Fact]
+	public void F6KeepsWhatCannotMoveAndF3ShowsAFailedRename()
+	{
+		Directory.CreateDirectory(Path.Combine(B, "sub"));
+		File.WriteAllText(Path.Combine(B, "sub", "s.txt"), "b");
+		Select("sub");
+		Key(dlb1, Keys.F6, () => { Yes(); Yes(); });
+		Assert.Equal("s", File.ReadAllText(Path.Combine(A, "sub", "s.txt")));
+
+		Select("f.txt");
+		Key(dlb1, Keys.F3, () => { Type("\b\b\b\b\bsub"); Yes(); });
+		Assert.True(File.Exists(Path.Combine(A, "f.txt")));
 	}
 
 	[Fact]

@@ -208,7 +208,7 @@ namespace MelmeZo
                 System.Environment.ExitCode = 0;
                 // The dialog closes first: on Mono the main form does not close while it is open.
                 Close();
-                Runtime.Form.Close();
+                if (Runtime.Form != null) Runtime.Form.Close();
                 GC.Collect();
                 Application.Exit();
                 // On Mono this Exit, inside the dialog's own loop, does not end the outer loop.

@@ -140,7 +140,7 @@ namespace MelmeZo
                             String sLanguage = "";
                             
                             if(n1.Attributes["language"] != null)
-                                sLanguage = n1.Attributes["language"].Value;
+                                sLanguage = n1.Attributes["language"].Value.ToLower();
 
                             if (sType == "language" && sLanguage.Length>0)
                             {

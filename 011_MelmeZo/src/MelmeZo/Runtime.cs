@@ -263,7 +263,7 @@ namespace MelmeZo {
 				
 				// This must stay before frmMain is constructed, because the exception mode cannot
 				// change once a window exists.
-				if(NoExceptions)Application.SetUnhandledExceptionMode(UnhandledExceptionMode.CatchException);
+				if(NoExceptions)Application.SetUnhandledExceptionMode(UnhandledExceptionMode.ThrowException);
 				
 				Application.EnableVisualStyles();
 				mMainForm=new frmMain();

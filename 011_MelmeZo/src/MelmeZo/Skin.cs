@@ -922,9 +922,7 @@ namespace MelmeZo
             if (mSkins.ContainsKey(type.FullName))
             {
                 mSkins.Remove(type.FullName);
-                // Compares the control's Name, not its type name, with the removed type's full
-                // name.
-                if ((mCurrentSkin != null) && (mCurrentSkin.Name == type.FullName))
+                if ((mCurrentSkin != null) && (mCurrentSkin.GetType().FullName == type.FullName))
                 {
                     mCurrentSkin.Close();
                     mCurrentSkin.Dispose();

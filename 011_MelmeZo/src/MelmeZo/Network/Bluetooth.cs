@@ -120,7 +120,7 @@ namespace MelmeZo.Network
             {
                 if (line.Contains("loopback"))
                 {
-                    if (line.Contains(source))
+                    if (source.Length > 0 && line.Contains(source))
                     {
                         // In the short module listing the first tab-separated field is the module
                         // index.

@@ -115,6 +115,10 @@ namespace ICSharpCode.SharpZipLib.GZip
 		/// </summary>  
 		public override void Finish()
 		{
+			// Close after an explicit Finish writes no second footer.
+			if (deflater_.IsFinished)
+				return;
+
 			// If no data has been written a header should be added
 			if (headerWritten_ == false)
 				WriteHeader();
