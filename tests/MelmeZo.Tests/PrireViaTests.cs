@@ -6,7 +6,7 @@ using Xunit;
 using static MelmeZo.Message;
 
 /// <summary>
-/// The PrireVia skin: its list and its main menu.
+/// The PrireVia skin: its list, main menu, dialogs, label and progress bar.
 /// </summary>
 public class PrireViaTests
 {
@@ -84,5 +84,19 @@ public class PrireViaTests
 			Assert.True(Components.Current.Visible);
 			Components.Current.Close();
 		});
+	}
+
+	[Fact]
+	public void ColorDialogReturnsTheChosenColorAndTheGivenOneOnAKnobPressWithNoRow()
+	{
+		var open = TestRuntime.Open(() => MelmeZo.Forms.ColorDialog.Show(Color.Red));
+		TestRuntime.Post(MESSAGES.KNOB_PRESSED);
+		Assert.Equal(Color.Red.ToArgb(), TestRuntime.Result(open).ToArgb());
+
+		// A color not in the list selects no row.
+		Color odd = Color.FromArgb(1, 2, 3);
+		open = TestRuntime.Open(() => MelmeZo.Forms.ColorDialog.Show(odd));
+		TestRuntime.Post(MESSAGES.KNOB_PRESSED);
+		Assert.Equal(odd, TestRuntime.Result(open));
 	}
 }

@@ -221,13 +221,12 @@ namespace PrireVia
             Dlg.lstContext.Select(Value.Name);
 
             // Both a list click and a knob press close with OK, so any other close path falls
-            // through to returning the old value.
-            if (Dlg.ShowDialog() == DialogResult.OK)
-            {
-                // Assumes a row is selected on OK; if the click or knob press comes while nothing
-                // is selected, SelectedItem is null and this cast-and-read throws.
-                return ((MelmeZo.Controls.ListBox.ColorListItem)Dlg.lstContext.SelectedItem).Color;
-            }
+            // through to returning the old value, as does a knob press with no row selected.
+            using (Dlg)
+                if (Dlg.ShowDialog() == DialogResult.OK && Dlg.lstContext.SelectedItem != null)
+                {
+                    return ((MelmeZo.Controls.ListBox.ColorListItem)Dlg.lstContext.SelectedItem).Color;
+                }
             return Value;
         }
 
