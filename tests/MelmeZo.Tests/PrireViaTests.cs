@@ -99,4 +99,12 @@ public class PrireViaTests
 		TestRuntime.Post(MESSAGES.KNOB_PRESSED);
 		Assert.Equal(odd, TestRuntime.Result(open));
 	}
+
+	[Fact]
+	public void InfoBoxCancelsOnTheSelectButton()
+	{
+		var open = TestRuntime.Open(() => { using (var box = new PrireVia.InfoMessageBox()) return box.ShowDialog((EventHandler)null); });
+		TestRuntime.Post(MESSAGES.SELECT_BUTTON);
+		Assert.Equal(DialogResult.Cancel, TestRuntime.Result(open));
+	}
 }

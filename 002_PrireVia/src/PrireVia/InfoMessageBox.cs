@@ -44,9 +44,10 @@ namespace PrireVia
         {
             base.OnPaint(e);
 
-            e.Graphics.DrawRectangle(new Pen(Skin.Current.ForeColor, 4),
-                2, 2,
-                this.Width - 4, this.Height - 4);
+            using (Pen pen = new Pen(Skin.Current.ForeColor, 4))
+                e.Graphics.DrawRectangle(pen,
+                    2, 2,
+                    this.Width - 4, this.Height - 4);
         }
 
         public override bool OnMessage(MelmeZo.Message.MSG msg)
@@ -54,7 +55,7 @@ namespace PrireVia
             if (msg.Msg == MESSAGES.SELECT_BUTTON)
             {
                 this.DialogResult = DialogResult.Cancel;
-                Close();
+                base.Close();
             }
             return base.OnMessage(msg);
         }
