@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Threading;
 using System.Windows.Forms;
 using MelmeZo;
 using Xunit;
@@ -23,6 +24,22 @@ public class PrireViaTests
 	public PrireViaTests()
 	{
 		TestRuntime.Boot();
+	}
+
+	/// <summary>The control as it paints itself.</summary>
+	static Bitmap Shot(Control c)
+	{
+		Bitmap b = new Bitmap(c.Width, c.Height);
+		c.DrawToBitmap(b, new Rectangle(Point.Empty, c.Size));
+		return b;
+	}
+
+	static bool Same(Bitmap a, Bitmap b, Rectangle r)
+	{
+		for (int x = r.Left; x < r.Right; x++)
+			for (int y = r.Top; y < r.Bottom; y++)
+				if (a.GetPixel(x, y) != b.GetPixel(x, y)) return false;
+		return true;
 	}
 
 	[Fact]
@@ -106,5 +123,19 @@ public class PrireViaTests
 		var open = TestRuntime.Open(() => { using (var box = new PrireVia.InfoMessageBox()) return box.ShowDialog((EventHandler)null); });
 		TestRuntime.Post(MESSAGES.SELECT_BUTTON);
 		Assert.Equal(DialogResult.Cancel, TestRuntime.Result(open));
+	}
+
+	[Fact]
+	public void ProgressBarDrawsItsTextOverTheFill()
+	{
+		TestRuntime.Run(() =>
+		{
+			using (var bar = new Controls.ProgressBar() { Size = new Size(200, 40), Maximum = 10, Value = 10, TextAlign = ContentAlignment.MiddleCenter })
+			{
+				Bitmap empty = Shot(bar);
+				bar.Text = "88";
+				Assert.False(Same(empty, Shot(bar), new Rectangle(10, 10, 180, 20)));
+			}
+		});
 	}
 }
