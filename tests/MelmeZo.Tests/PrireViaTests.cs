@@ -138,4 +138,25 @@ public class PrireViaTests
 			}
 		});
 	}
+
+	[Fact]
+	public void LabelDrawsItsFontStyleAndKeepsShortTextStillUnderTheTicker()
+	{
+		var lbl = TestRuntime.Run(() => new Controls.Label() { Size = new Size(300, 40), Text = "ab" });
+		try
+		{
+			Bitmap regular = TestRuntime.Run(() => Shot(lbl));
+			TestRuntime.Run(() => lbl.FontStyle = FontStyle.Italic);
+			Assert.False(TestRuntime.Run(() => Same(regular, Shot(lbl), lbl.ClientRectangle)));
+
+			// Text narrower than the label does not move once the ticker starts.
+			Bitmap still = TestRuntime.Run(() => { lbl.Ticker = 10; return Shot(lbl); });
+			Thread.Sleep(400);
+			Assert.True(TestRuntime.Run(() => Same(still, Shot(lbl), lbl.ClientRectangle)));
+		}
+		finally
+		{
+			TestRuntime.Run(() => { lbl.Ticker = 0; lbl.Dispose(); });
+		}
+	}
 }

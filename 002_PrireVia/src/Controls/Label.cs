@@ -66,6 +66,9 @@ namespace Controls
                 // multiline text keeps the same size as a single line.
                 clientRectangle.Height = this.LineHeight;
                 this.mFont = MelmeZo.Skin.Current.ScaledFont(MelmeZo.Skin.FontStyle.Normal, clientRectangle);
+                // Regular, the default, keeps the skin font's own style.
+                if (this.mFontStyle != FontStyle.Regular)
+                    this.mFont = new Font(this.mFont, this.mFontStyle);
                 // Multiline or non-scrolling text is laid out in the whole client area and wraps
                 // or trims there instead of scrolling.
                 if (this.mfMultiline || (this.miTicker <= 0) || (MelmeZo.Skin.Current == null))
@@ -76,8 +79,8 @@ namespace Controls
                 {
                     // Measures the full unwrapped width so the tick handler can tell whether the
                     // text is wider than the control.
-                    Graphics graphics = Graphics.FromHwnd(base.Handle);
-                    this.mTextBounds.Size = graphics.MeasureString(this.Text, this.mFont);
+                    using (Graphics graphics = Graphics.FromHwnd(base.Handle))
+                        this.mTextBounds.Size = graphics.MeasureString(this.Text, this.mFont);
                     this.mTextBounds.X = 0f;
                 }
             }
@@ -149,6 +152,8 @@ namespace Controls
                     base.Ticker = 0;
                     this.mTickerTimer.Stop();
                 }
+                // The text bounds depend on whether the ticker runs.
+                this.CalcTextSize();
             }
         }
 
@@ -218,9 +223,9 @@ namespace Controls
                 else format.Trimming = StringTrimming.EllipsisPath;
             }
             // Labels on dialogs use the theme's highlight color; all others use the text color.
-            if (this.ParentForm is MelmeZo.Forms.Dialog)
-                e.Graphics.DrawString(this.Text, this.mFont, new SolidBrush(MelmeZo.Skin.Current.Color[MelmeZo.Skin.ColorTyp.Highlight]), this.mTextBounds, format);
-            else e.Graphics.DrawString(this.Text, this.mFont, new SolidBrush(MelmeZo.Skin.Current.Color[MelmeZo.Skin.ColorTyp.Text]), this.mTextBounds, format);
+            using (SolidBrush brush = new SolidBrush(MelmeZo.Skin.Current.Color[this.ParentForm is MelmeZo.Forms.Dialog ? MelmeZo.Skin.ColorTyp.Highlight : MelmeZo.Skin.ColorTyp.Text]))
+                e.Graphics.DrawString(this.Text, this.mFont, brush, this.mTextBounds, format);
+            format.Dispose();
 
             if (this.DesignMode)
             {
