@@ -97,6 +97,7 @@ namespace Controls
 				{
 					e.Graphics.DrawRectangle(p, 10, 0, ClientSize.Width - 20, ClientSize.Height);
 				}
+				p.Dispose();
 			}
 
 			Font = Skin.Current.Font[Skin.FontStyle.IXVIVAN_Font];

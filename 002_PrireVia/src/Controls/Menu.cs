@@ -217,6 +217,7 @@ namespace Controls
       base.OnPaint(e);
       using (Pen dark = new Pen(Color.AntiqueWhite, 2))
       using (Pen light = new Pen(Color.FromArgb(255, 150, 150, 150), 2))
+      using (SolidBrush back = new SolidBrush(Skin.Current.Color[Skin.ColorTyp.BACK]))
         for (int i = 0; i < 4; i++)
         {
           Rectangle rc = mRC[i];
@@ -235,7 +236,7 @@ namespace Controls
           // edges in gray. The Unix branch ends its lines one pixel shorter.
           if (System.Environment.OSVersion.Platform == PlatformID.Unix)
           {
-            e.Graphics.FillRectangle(new SolidBrush(Skin.Current.Color[Skin.ColorTyp.BACK]), rc);
+            e.Graphics.FillRectangle(back, rc);
             e.Graphics.DrawLine(dark, rc.Left-2,rc.Top-1, rc.Right+1,rc.Top-1);
             e.Graphics.DrawLine(light, rc.Right,rc.Top, rc.Right,rc.Bottom+1);
             e.Graphics.DrawLine(light,rc.Left-1,rc.Top, rc.Left-1,rc.Bottom+1);
@@ -243,7 +244,7 @@ namespace Controls
           }
           else
           {
-            e.Graphics.FillRectangle(new SolidBrush(Skin.Current.Color[Skin.ColorTyp.BACK]), rc);
+            e.Graphics.FillRectangle(back, rc);
             e.Graphics.DrawLine(dark, rc.Left - 2, rc.Top - 1, rc.Right + 2, rc.Top - 1);
             e.Graphics.DrawLine(light, rc.Right+1, rc.Top, rc.Right+1, rc.Bottom+2);
             e.Graphics.DrawLine(light, rc.Left - 1, rc.Top, rc.Left - 1, rc.Bottom + 2);

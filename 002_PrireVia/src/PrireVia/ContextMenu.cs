@@ -107,9 +107,10 @@ namespace PrireVia
         {
             base.OnPaint(e);
 
-            e.Graphics.DrawRectangle(new Pen(Skin.Current.Color[Skin.ColorTyp.Normal], 4),
-                2, 2,
-                this.Width - 4, this.Height - 4);
+            using (Pen pen = new Pen(Skin.Current.Color[Skin.ColorTyp.Normal], 4))
+                e.Graphics.DrawRectangle(pen,
+                    2, 2,
+                    this.Width - 4, this.Height - 4);
         }
 
         public override bool OnMessage(MelmeZo.Message.MSG msg)

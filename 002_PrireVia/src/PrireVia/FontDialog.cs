@@ -79,7 +79,8 @@ namespace PrireVia
     protected override void OnPaint(System.Windows.Forms.PaintEventArgs e)
     {
       base.OnPaint(e);
-      e.Graphics.DrawRectangle(new System.Drawing.Pen(Skin.Current.ForeColor, 4), 2, 2, this.Width - 4, this.Height - 4);
+      using (System.Drawing.Pen pen = new System.Drawing.Pen(Skin.Current.ForeColor, 4))
+        e.Graphics.DrawRectangle(pen, 2, 2, this.Width - 4, this.Height - 4);
     }
 
     public override bool OnMessage(MelmeZo.Message.MSG msg)
@@ -129,7 +130,7 @@ namespace PrireVia
         // those without a regular style, are left out.
         foreach(FontFamily f in System.Drawing.FontFamily.Families)
         {
-          if(item.Font.FontFamily==f)
+          if(item.Font.FontFamily.Name==f.Name)
             lff.Add(item);
           else
           {

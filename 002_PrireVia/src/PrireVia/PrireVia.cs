@@ -183,7 +183,8 @@ namespace PrireVia
         {
             // DrawRectangle covers width+1 by height+1 pixels, so the -1 keeps the border inside
             // the dialog.
-            e.Graphics.DrawRectangle(new Pen(Color[MelmeZo.Skin.ColorTyp.Highlight]), 0, 0, Dlg.Width - 1, Dlg.Height - 1);
+            using (Pen pen = new Pen(Color[MelmeZo.Skin.ColorTyp.Highlight]))
+                e.Graphics.DrawRectangle(pen, 0, 0, Dlg.Width - 1, Dlg.Height - 1);
         }
 
         public override void UpdateDialog(MelmeZo.Forms.Dialog Dlg)

@@ -121,7 +121,8 @@ namespace PrireVia
     protected override void OnPaint(System.Windows.Forms.PaintEventArgs e)
     {
       base.OnPaint(e);
-      e.Graphics.DrawRectangle(new System.Drawing.Pen(Skin.Current.ForeColor, 4), 2, 2, this.Width - 4, this.Height - 4);
+      using (System.Drawing.Pen pen = new System.Drawing.Pen(Skin.Current.ForeColor, 4))
+        e.Graphics.DrawRectangle(pen, 2, 2, this.Width - 4, this.Height - 4);
     }
     
     public override bool OnMessage(MelmeZo.Message.MSG msg)
