@@ -79,10 +79,11 @@ namespace Clock {
                     // Adding differences rather than building a new DateTime carries over the
                     // hour, minute and second. The steps run as year, then month, then day: from
                     // 15 Mar 2020, picking 2021/5/20 gives 15 Mar 2021, then 15 May 2021, then 20
-                    // May 2021.
+                    // May 2021. A day past the month's end, such as 31 for April, gives its last
+                    // day.
                     myNow = myNow.AddYears(Convert.ToInt32(myYear) - myNow.Year);
                     myNow = myNow.AddMonths(Convert.ToInt32(myMonth) - myNow.Month);
-                    myNow = myNow.AddDays(Convert.ToInt32(myDay) - myNow.Day);
+                    myNow = myNow.AddDays(Math.Min(Convert.ToInt32(myDay), DateTime.DaysInMonth(myNow.Year, myNow.Month)) - myNow.Day);
                     myMsg.NewDate = myNow;
                 }
                 else {

@@ -23,7 +23,8 @@ namespace Clock {
             myClient.Inflate(0, -4);
             // Uses the current culture's short date pattern, so the order of day and month follows
             // the system settings.
-            e.Graphics.DrawString(DateTime.Now.ToShortDateString(), MelmeZo.Skin.Current.ScaledFont(MelmeZo.Skin.FontStyle.Normal, myClient), new SolidBrush(MelmeZo.Skin.Current.Color[MelmeZo.Skin.ColorTyp.Text]), this.ClientRectangle, format);
+            using (SolidBrush brush = new SolidBrush(MelmeZo.Skin.Current.Color[MelmeZo.Skin.ColorTyp.Text]))
+                e.Graphics.DrawString(DateTime.Now.ToShortDateString(), MelmeZo.Skin.Current.ScaledFont(MelmeZo.Skin.FontStyle.Normal, myClient), brush, this.ClientRectangle, format);
         }
     }
 }

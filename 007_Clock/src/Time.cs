@@ -22,7 +22,8 @@ namespace Clock {
             myClient.Inflate(0, -4);
             Font myFont = MelmeZo.Skin.Current.ScaledFont(MelmeZo.Skin.FontStyle.Normal, myClient);
             // The text is still drawn in the full ClientRectangle, not the shrunk one.
-            e.Graphics.DrawString(DateTime.Now.ToShortTimeString(), MelmeZo.Skin.Current.ScaledFont(MelmeZo.Skin.FontStyle.Normal, myClient), new SolidBrush(MelmeZo.Skin.Current.Color[MelmeZo.Skin.ColorTyp.Text]), this.ClientRectangle, format);
+            using (SolidBrush brush = new SolidBrush(MelmeZo.Skin.Current.Color[MelmeZo.Skin.ColorTyp.Text]))
+                e.Graphics.DrawString(DateTime.Now.ToShortTimeString(), MelmeZo.Skin.Current.ScaledFont(MelmeZo.Skin.FontStyle.Normal, myClient), brush, this.ClientRectangle, format);
         }
     }
 }
