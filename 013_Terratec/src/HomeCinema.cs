@@ -310,7 +310,9 @@ namespace Terratec
 								System.Windows.Forms.SendKeys.Send("%{F4}");
 								break;
 							case "Kill":
-								mProcess.Kill();
+								// Exited may have cleared the field while the menu was open.
+								Process p = mProcess;
+								if (p != null) p.Kill();
 								// Clearing the field stops OnMessage from forwarding keys until a
 								// new process starts.
 								mProcess = null;
