@@ -152,14 +152,16 @@ namespace IBusTester
       }
 
       // LIST_COUNT is an editable combo box, so free text is possible. A value that is not a
-      // number makes Convert.ToInt32 throw FormatException.
-      lstLog.Rows = Convert.ToInt32( Config["LIST_COUNT"].Value );
+      // number keeps the rows as they are.
+      if ( int.TryParse( Convert.ToString( Config["LIST_COUNT"].Value ), out int rows ) )
+        lstLog.Rows = rows;
     }
 
     public override void OnConfigChanged( EventArgs e )
     {
       // Re-applies the row count whenever the configuration is edited at runtime.
-      lstLog.Rows = Convert.ToInt32( Config["LIST_COUNT"].Value );
+      if ( int.TryParse( Convert.ToString( Config["LIST_COUNT"].Value ), out int rows ) )
+        lstLog.Rows = rows;
     }
 
     public override void Close()

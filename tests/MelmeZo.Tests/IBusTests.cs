@@ -129,4 +129,20 @@ public class IBusTests
 		Assert.EndsWith(" MFL - Steering wheel->Radio", rows[0]);
 		Assert.EndsWith(" Radio->CD-Changer", rows[1]);
 	}
+
+	[Fact]
+	public void TesterKeepsItsRowsWhenTheRowCountIsNoNumber()
+	{
+		MelmeZo.Forms.Component tester = TestRuntime.Run(() => Components.Load("IBusTester.IBusTester", false));
+		MelmeZo.Controls.ListBox log = (MelmeZo.Controls.ListBox)tester.GetType().GetField("lstLog", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(tester);
+		int rows = TestRuntime.Run(() =>
+		{
+			tester.Config["LIST_COUNT"].Value = "six";    // free text in the editable setting
+			tester.OnConfigChanged(EventArgs.Empty);
+			tester.Config["LIST_COUNT"].Value = "6";
+			tester.Close();
+			return log.Rows;
+		});
+		Assert.Equal(6, rows);
+	}
 }
