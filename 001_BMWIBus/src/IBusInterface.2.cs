@@ -206,7 +206,7 @@ namespace BMWIBus
                 // waiting for more bytes.
                 if (Environment.OSVersion.Platform == PlatformID.Unix)
                     // read untill timeout
-                    while ((read = mSerialPort.Read(buffer, offset, buffer.Length - offset)) > 0 && (read + offset) < CurrentBufferSize)
+                    while (offset < CurrentBufferSize && (read = mSerialPort.Read(buffer, offset, buffer.Length - offset)) > 0)
                         offset += read;
                 else
                     while ((read = mSerialPort.Read(buffer, offset, buffer.Length - offset)) > 0)
@@ -405,7 +405,10 @@ namespace BMWIBus
                         try
                         {
                             if (OpenSerialPort(mtSerialPort))
+                            {
                                 while (!mfClosing) Thread.Sleep(1000);
+                                CloseSerialPort();
+                            }
                         }
                         catch { }
                         // we only want to do this if we are not closing ;)
@@ -441,6 +444,7 @@ namespace BMWIBus
                                 if (OpenSerialPort(tSerialPort))
                                 {
                                     IsPackageTimeOut = false;
+                                    IsAfterHybernate = false;
                                     // Frame sent to probe the port. Its checksum is CC^04^AC^00^01
                                     // = 65, and the length 04 gives a 6-byte frame.
                                     SendMessage("CC 04 AC 00 01 65", 1);
