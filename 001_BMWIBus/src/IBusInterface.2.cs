@@ -301,8 +301,10 @@ namespace BMWIBus
                 if (mThread.IsAlive)
                 {
                     Close();
+                    mThread.Join();
                 }
-            // The flag is cleared after Close, so the new worker does not exit immediately.
+            // The flag is cleared once the old worker has ended, so the new worker does not exit
+            // immediately.
             mfClosing = false;
             mThread = new Thread(new ThreadStart(Open))
                                 {

@@ -347,6 +347,8 @@ namespace BMWIBus
                 if (mThread.IsAlive)
                 {
                     Close();
+                    // The old thread must see the flag before it is cleared for the new one.
+                    mThread.Join();
                 }                
             }
 
