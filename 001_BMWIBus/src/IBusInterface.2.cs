@@ -71,8 +71,8 @@ namespace BMWIBus
         private static System.Threading.Timer mSendMessageTimer;
         private static Queue<SND_MSG> mSendMessages = new Queue<SND_MSG>();
         /// <summary>
-        /// Set while the send callback drains the queue, so a timer tick and a direct call do not
-        /// write at the same time.
+        /// Set while the send callback drains the queue. The callback holds the queue's lock
+        /// meanwhile, so a timer tick and a direct call do not write at the same time.
         /// </summary>
         private static bool fInCallBack = false;
         private static Dictionary<int, string> IBusDevices = new Dictionary<int, string>();
@@ -214,13 +214,14 @@ namespace BMWIBus
 
                 // If bytes arrived while reading, only the offset bytes actually filled are
                 // copied. Otherwise the whole buffer goes in.
-                if (mSerialPort.BytesToRead == 0)
-                    ByteCache.AddRange(buffer);
-                else
-                {
-                    for (int CountTemp = 0; CountTemp < offset; CountTemp++)
-                        ByteCache.Add(buffer[CountTemp]);
-                }
+                lock (ByteCache)
+                    if (mSerialPort.BytesToRead == 0)
+                        ByteCache.AddRange(buffer);
+                    else
+                    {
+                        for (int CountTemp = 0; CountTemp < offset; CountTemp++)
+                            ByteCache.Add(buffer[CountTemp]);
+                    }
 
                 // Frame splitting and the events run on the form's thread through BeginInvoke, so
                 // handlers can touch the UI.
@@ -231,6 +232,7 @@ namespace BMWIBus
         }
         private static void Serial_DataReceived()
         {
+            lock (ByteCache)
             try
             {
                 // At least two bytes are needed before the length byte can be read.
@@ -530,31 +532,34 @@ namespace BMWIBus
         }
         private static void SendMessageCallBack_Tick(object state)
         {
-            try
+            lock (mSendMessages)
             {
-                if (fInCallBack || mSendMessages.Count == 0)
-                    return;
-                fInCallBack = true;
-                SND_MSG act_msg = mSendMessages.Peek();
-                // Writes only while nothing is waiting to be read. Otherwise the rest is retried
-                // by the timer after 10 ms.
-                while (IsConnected && mSerialPort.BytesToRead == 0)
+                try
                 {
-                    for (int i = 0; i < act_msg.Repeat; i++)
-                        mSerialPort.Write(act_msg.bBuffer, act_msg.offset, act_msg.count);
-                    // A message leaves the queue only after all its repeats were written, so a
-                    // failed write leaves it for the retry.
-                    mSendMessages.Dequeue(); // Remove old
-                    if (mSendMessages.Count == 0)
-                        break; ;
-                    act_msg = mSendMessages.Peek();
+                    if (fInCallBack || mSendMessages.Count == 0)
+                        return;
+                    fInCallBack = true;
+                    SND_MSG act_msg = mSendMessages.Peek();
+                    // Writes only while nothing is waiting to be read. Otherwise the rest is retried
+                    // by the timer after 10 ms.
+                    while (IsConnected && mSerialPort.BytesToRead == 0)
+                    {
+                        for (int i = 0; i < act_msg.Repeat; i++)
+                            mSerialPort.Write(act_msg.bBuffer, act_msg.offset, act_msg.count);
+                        // A message leaves the queue only after all its repeats were written, so a
+                        // failed write leaves it for the retry.
+                        mSendMessages.Dequeue(); // Remove old
+                        if (mSendMessages.Count == 0)
+                            break; ;
+                        act_msg = mSendMessages.Peek();
+                    }
                 }
+                catch (Exception)
+                { }
+                if (mSendMessages.Count > 0)
+                    mSendMessageTimer.Change(10, -1);
+                fInCallBack = false;
             }
-            catch (Exception)
-            { }
-            if (mSendMessages.Count > 0)
-                mSendMessageTimer.Change(10, -1);
-            fInCallBack = false;
         }
         public static void SendMessage(String msg, int Repeat)
         {
@@ -580,7 +585,8 @@ namespace BMWIBus
             if (!QuietBus && IsConnected) // Datenverlust beim Senden
             {
                 SND_MSG msg = new SND_MSG(buffer, offset, count, Repeat);
-                mSendMessages.Enqueue(msg);
+                lock (mSendMessages)
+                    mSendMessages.Enqueue(msg);
                 SendMessageCallBack_Tick(null);
             }
         }

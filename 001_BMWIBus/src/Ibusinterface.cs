@@ -204,8 +204,9 @@ namespace BMWIBus
                     byte[] buffer = new byte[tRead];
                     Array.Copy(mSrcSerialCache, buffer, tRead);
                     // ByteCache is filled on the search thread and drained on the UI thread via
-                    // BeginInvoke.
-                    ByteCache.AddRange(buffer);
+                    // BeginInvoke, each under its lock.
+                    lock (ByteCache)
+                        ByteCache.AddRange(buffer);
                     //Do not process with serial port thread.
                     if (!MelmeZo.Runtime.Form.IsDisposed) MelmeZo.Runtime.Form.BeginInvoke(new MethodInvoker(Serial_DataReceived));
                 }
@@ -219,6 +220,7 @@ namespace BMWIBus
 
         private static void Serial_DataReceived()
         {
+            lock (ByteCache)
             try
             {
                 while (ByteCache.Count > 1)
@@ -699,40 +701,43 @@ namespace BMWIBus
         /// </summary>
         private static void SendMessageCallBack_Tick(object state)
         {
-            try
+            lock (mSendMessages)
             {
-                // fInCallBack stops a timer tick and a direct call from SendMessage writing at
-                // once; the check and set are not atomic.
-                if (fInCallBack || mSendMessages.Count == 0) return;
-
-                fInCallBack = true;
-                SND_MSG msg = mSendMessages.Peek();                                    
-                while (IsConnected && mSerialPort.BytesToRead == 0)
+                try
                 {
-                    // Each message is written Repeat times in full before it leaves the queue; a
-                    // Repeat of zero or less sends nothing but still dequeues it.
-                    for (int i = 0; i < msg.Repeat; i++)
-                        mSerialPort.Write(msg.bBuffer, msg.offset, msg.count);
-                    mSendMessages.Dequeue();
-                    if (mSendMessages.Count == 0)
+                    // The queue's lock and fInCallBack stop a timer tick and a direct call from
+                    // SendMessage writing at once.
+                    if (fInCallBack || mSendMessages.Count == 0) return;
+
+                    fInCallBack = true;
+                    SND_MSG msg = mSendMessages.Peek();                                    
+                    while (IsConnected && mSerialPort.BytesToRead == 0)
                     {
-                        break;
-                    }
-                    else
-                    {
-                        //Read next message
-                        msg = mSendMessages.Peek();
+                        // Each message is written Repeat times in full before it leaves the queue; a
+                        // Repeat of zero or less sends nothing but still dequeues it.
+                        for (int i = 0; i < msg.Repeat; i++)
+                            mSerialPort.Write(msg.bBuffer, msg.offset, msg.count);
+                        mSendMessages.Dequeue();
+                        if (mSendMessages.Count == 0)
+                        {
+                            break;
+                        }
+                        else
+                        {
+                            //Read next message
+                            msg = mSendMessages.Peek();
+                        }
                     }
                 }
-            }
-            catch (Exception e)
-            {
-            }
+                catch (Exception e)
+                {
+                }
 
-            if (mSendMessages.Count > 0)
-                mSendMessageTimer.Change(10, Timeout.Infinite);
+                if (mSendMessages.Count > 0)
+                    mSendMessageTimer.Change(10, Timeout.Infinite);
 
-            fInCallBack = false;
+                fInCallBack = false;
+            }
         }
 
         private struct SND_MSG
@@ -767,7 +772,8 @@ namespace BMWIBus
             if (!QuietBus && IsConnected)
             {
                 SND_MSG msg = new SND_MSG(buffer, offset, count, Repeat);                          
-                mSendMessages.Enqueue(msg);            
+                lock (mSendMessages)
+                    mSendMessages.Enqueue(msg);            
                 SendMessageCallBack_Tick(null);
             }            
         }
