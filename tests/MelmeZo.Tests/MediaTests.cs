@@ -326,6 +326,19 @@ values = 1
 	}
 
 	[Fact]
+	public void CardsAndContentsLongerThanThePipeBufferAreRead()
+	{
+		// pacmd's and amixer's answers both pass the pipe's 64 KiB: 300 cards, the first with 1000 controls.
+		string file = Path.Combine(Dir, "many-cards");
+		File.WriteAllText(file, string.Concat(Enumerable.Range(0, 300).Select(c => "[card " + c + "]\nalsa.card_name = Card " + c + "\n"
+			+ (c > 0 ? "" : string.Concat(Enumerable.Range(1, 1000).Select(i => "[control " + i + " Control " + i + "]\ntype = BOOLEAN\nvalues = on\n"))))));
+		System.Environment.SetEnvironmentVariable("MELMEZO_SOUND_CARDS", file);
+		Task<int[]> read = Task.Run(() => { List<Sound.Card> cards = Sound.Cards; return new[] { cards.Count, cards[0].Contents.Count }; });
+		Assert.True(read.Wait(20000), "pacmd or amixer hung");
+		Assert.Equal(new[] { 300, 1000 }, read.Result);
+	}
+
+	[Fact]
 	public void UpdateValueSetsTheControlWithAmixer()
 	{
 		Card();

@@ -28,11 +28,11 @@ namespace MelmeZo.Media
                     ps.StartInfo.RedirectStandardOutput = true;
                     ps.StartInfo.UseShellExecute = false;
                     ps.Start();
-                    ps.WaitForExit();
                     // Splits the output at each "index: N" line, so every piece after the first
                     // holds one card's block.
                     System.Text.RegularExpressions.Regex reg = new System.Text.RegularExpressions.Regex("[ ]*index: [0-9]+\n");
                     string[] cards = reg.Split(ps.StandardOutput.ReadToEnd());
+                    ps.WaitForExit();
 
 
                     // Starts at 1 because cards[0] is the text before the first "index:" line, not
@@ -185,9 +185,9 @@ namespace MelmeZo.Media
                             ps.StartInfo.RedirectStandardOutput = true;
                             ps.StartInfo.UseShellExecute = false;
                             ps.Start();
-                            ps.WaitForExit();
 
                             string result = ps.StandardOutput.ReadToEnd();
+                            ps.WaitForExit();
 
                             string[] results = result.Split('\n');
 
