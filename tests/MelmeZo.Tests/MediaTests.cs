@@ -269,6 +269,27 @@ public class MediaTests : IDisposable
 	}
 
 	[Fact]
+	public void AnAudioDisposesItsPlayerWhenItPlaysTheNext()
+	{
+		string wav = Wav(1, 8000), list = Path.Combine(Dir, "list.m3u");
+		File.WriteAllText(list, wav + "\n");
+		Func<int> players = () => TestRuntime.Run(() => Runtime.Form.Controls.Cast<System.Windows.Forms.Control>().Count(c => c.GetType().Name == "VideoControl"));
+		int before = players();
+		Audio a = new Audio();
+		try
+		{
+			// The first track has ended when the second starts, the second still plays when the list starts.
+			TestRuntime.Run(() => a.Play(wav));
+			WaitFor(() => a.Time.Ticks > 0);
+			WaitFor(() => !a.IsAlive);
+			TestRuntime.Run(() => a.Play(wav));
+			TestRuntime.Run(() => a.PlayList(list));
+			Assert.Equal(before + 1, players());
+		}
+		finally { TestRuntime.Run(a.Dispose); }
+	}
+
+	[Fact]
 	public void AnAudioPlaysAtFullVolumeAndVolumeMessagesScaleIt()
 	{
 		Audio a = new Audio();

@@ -119,9 +119,10 @@ namespace MelmeZo.Media {
 
             // The handler is removed before Stop, so stopping the old player raises no
             // OnAudioChanged here.
-            if (CurrentPlayer != null && CurrentPlayer.IsAlive) {
+            if (CurrentPlayer != null) {
                 CurrentPlayer.OnAudioChanged -= CurrentEventHandler;
                 CurrentPlayer.Stop();
+                CurrentPlayer.Dispose();
             }
 
             CurrentPlayer = new MPlayer();
@@ -137,9 +138,10 @@ namespace MelmeZo.Media {
             this.Play(file, new DateTime());
         }
         public void Play(string file, DateTime StartTime) {
-            if (CurrentPlayer != null && CurrentPlayer.IsAlive) {
+            if (CurrentPlayer != null) {
                 CurrentPlayer.OnAudioChanged -= CurrentEventHandler;
                 CurrentPlayer.Stop();
+                CurrentPlayer.Dispose();
             }
 
             CurrentPlayer = new MPlayer();
