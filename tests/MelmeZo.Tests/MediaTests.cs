@@ -108,7 +108,7 @@ public class MediaTests : IDisposable
 	[Fact]
 	public void PlayAndThenPlayListPlayTheFileAndReportItsValues()
 	{
-		string wav = Wav(60, 8000), list = Path.Combine(Dir, "list.m3u");
+		string wav = Wav(60, 8000), list = Path.Combine(Dir, "play list.m3u");
 		File.WriteAllText(list, wav + "\n");
 		MPlayer mp = TestRuntime.Run(() => new MPlayer());
 		try

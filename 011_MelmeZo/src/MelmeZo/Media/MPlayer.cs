@@ -21,6 +21,7 @@ namespace MelmeZo.Media
 
 		private enum MPLAYER_KEYS { PAUSE, STOP, CONTINUE, GET_TIME_LENGTH, GET_TIME_POS, GET_PERCENT_POS, GET_AUDIO_BITRATE, RESTART, SWITCH_MASTER_VOLUME };
 		private System.Threading.Timer mTimer;
+		private object mTimerLock = new object();
 		private int miTimePercent;
 
 		[DllImport("kernel32.dll", CharSet = CharSet.Auto)]
@@ -123,7 +124,10 @@ namespace MelmeZo.Media
 			if (mfSpool != 0)
 				Spool();		
 
-			mTimer.Change(200, Timeout.Infinite);
+			// p_Exited may dispose and clear the timer on another thread meanwhile.
+			lock (mTimerLock)
+				if (mTimer != null)
+					mTimer.Change(200, Timeout.Infinite);
 			mbInTimer = false;
 		}
 
@@ -364,7 +368,7 @@ namespace MelmeZo.Media
 		{
 			mTime = new DateTime();
 
-			_Play("-playlist " + playlist);
+			_Play("-playlist \"" + playlist + "\"");
 		}
 		#endregion
 
@@ -593,11 +597,12 @@ namespace MelmeZo.Media
 		}
 		private void DisposeTimer()
 		{
-			if (mTimer != null)
-			{
-				mTimer.Dispose();
-				mTimer = null;
-			}
+			lock (mTimerLock)
+				if (mTimer != null)
+				{
+					mTimer.Dispose();
+					mTimer = null;
+				}
 			mbInTimer = false;
 		}
 		public void HideVideoControl()
