@@ -30,6 +30,7 @@ namespace MelmeZo.Media
 
         static Interfaces.Audio mMasterPlayer = null;
         static int miLastVolume;
+        static Interfaces.Audio mLastVolumePlayer = null;
         public static MelmeZo.Interfaces.Audio MasterPlayer {
             get { return mMasterPlayer; }
             set 
@@ -41,6 +42,7 @@ namespace MelmeZo.Media
                     mMasterPlayer = value;
                     if (CurrentPlayer != null)
                     {
+                        mLastVolumePlayer = CurrentPlayer;
                         miLastVolume = CurrentPlayer.Volume;
                         // Integer division quarters the volume while the master player is set,
                         // e.g. 50 becomes 12.
@@ -50,7 +52,8 @@ namespace MelmeZo.Media
                 else if (value == null)
                 {
                     mMasterPlayer = null;
-                    if (CurrentPlayer != null) CurrentPlayer.Volume = miLastVolume;
+                    if (mLastVolumePlayer != null) mLastVolumePlayer.Volume = miLastVolume;
+                    mLastVolumePlayer = null;
                     
                 }
                 
