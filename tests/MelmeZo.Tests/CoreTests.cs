@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Drawing;
 using System.IO;
+using System.Reflection;
 using System.Windows.Forms;
 using MelmeZo;
 using MelmeZo.Config;
@@ -9,7 +11,8 @@ using Xunit;
 using static MelmeZo.Message;
 
 /// <summary>
-/// The core: message delivery, the menu file, the command line, install files and settings.
+/// The core: message delivery, the menu file, the command line, install files, settings and the
+/// core controls.
 /// </summary>
 public class CoreTests
 {
@@ -225,7 +228,7 @@ public class CoreTests
 		string dir = Path.Combine(TestRuntime.Home, "languages-fr");
 		Directory.CreateDirectory(dir);
 		File.WriteAllText(Path.Combine(dir, "fr.xml"), "<install type=\"language\" language=\"FR\"><string name=\"Yes\">Oui</string></install>");
-		TestRuntime.Run(() => typeof(Language).GetMethod("ReadDirectoryForLanguageFile", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
+		TestRuntime.Run(() => typeof(Language).GetMethod("ReadDirectoryForLanguageFile", BindingFlags.NonPublic | BindingFlags.Static)
 			.Invoke(null, new object[] { new DirectoryInfo(dir) }));
 		Assert.Equal("Oui", Language.GetString("FR", "Yes"));
 	}
@@ -235,7 +238,7 @@ public class CoreTests
 	[Fact]
 	public void UnloadingTheCurrentSkinsTypeClosesIt()
 	{
-		System.Reflection.FieldInfo current = typeof(Skin).GetField("mCurrentSkin", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+		FieldInfo current = typeof(Skin).GetField("mCurrentSkin", BindingFlags.NonPublic | BindingFlags.Static);
 		TestRuntime.Run(() =>
 		{
 			object skin = current.GetValue(null);
@@ -248,5 +251,18 @@ public class CoreTests
 			}
 			finally { current.SetValue(null, skin); }
 		});
+	}
+
+	[Fact]
+	public void UnsetColorAndFontElementsShowAndSaveTheBaseDefaults()
+	{
+		ColorConfigElement color = new ColorConfigElement() { Key = "C" };
+		FontConfigElement font = new FontConfigElement() { Key = "F" };
+		Assert.Equal("0:0:0", color.ToString());
+		Assert.EndsWith(";20;Bold", font.ToString());
+		ConfigElementCollection config = new ConfigElementCollection();
+		config.Add(color);
+		config.Add(font);
+		Assert.True(Runtime.__SerializeConfig(ref config, "coretests", "unset.xml"));
 	}
 }

@@ -57,7 +57,7 @@ namespace MelmeZo.Config
         [XmlIgnore]
         public Color Value
         {
-            get { return (Color)mValue; }
+            get { return (Color)base.Value; }
             set { mValue = value; }
         }
         public ColorConfigElement()
@@ -65,7 +65,7 @@ namespace MelmeZo.Config
         }
         public override string ToString()
         {
-            Color Data = (Color)mValue;
+            Color Data = this.Value;
             if (Data.IsNamedColor)
             {
                 return Data.Name;

@@ -35,8 +35,8 @@ namespace MelmeZo.Config
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
 		public string XmlValue
 		{
-			// Value must be set here. The base XMLValue returns "" before reaching this when no
-			// font is set.
+			// An unset font is written as the base's default font. The base XMLValue returns ""
+			// before reaching this when no font is set.
 			get
 			{
 				return SerializeFont(Value);
@@ -48,7 +48,7 @@ namespace MelmeZo.Config
 		}
 		public override string ToString()
 		{
-			Font f = (Font)mValue;
+			Font f = this.Value;
 			return string.Format("{0};{1};{2}", f.Name, f.Size, f.Style);
 		}
 		[XmlIgnore()]
@@ -56,7 +56,7 @@ namespace MelmeZo.Config
 		{
 			get
 			{
-				return (Font)mValue;
+				return (Font)base.Value;
 			}
 			set
 			{
