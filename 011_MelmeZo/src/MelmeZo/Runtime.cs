@@ -309,12 +309,10 @@ namespace MelmeZo {
 		/// <returns>The bitmap</returns>
 		public static Bitmap LoadBitmap(string Filename) {
 			// A missing file gives null rather than an exception. The bytes are read first, so the
-			// file is not held open by the Bitmap.
+			// file is not held open by the Bitmap; the Bitmap keeps the memory stream it reads from.
 			if(File.Exists(Filename)) {
 				byte[] _bitmap=File.ReadAllBytes(Filename);
-				using(System.IO.MemoryStream _stream=new System.IO.MemoryStream(_bitmap)) {
-					return new Bitmap(_stream);
-				}
+				return new Bitmap(new System.IO.MemoryStream(_bitmap));
 			} else {
 				return null;
 			}

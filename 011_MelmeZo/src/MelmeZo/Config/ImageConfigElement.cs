@@ -39,15 +39,9 @@ namespace MelmeZo.Config
 			// FormatException.
 			if (image == null || image.Length == 0) return null;
 
+			// The image reads from its stream while it lives, so the stream stays open with it.
 			MemoryStream inMemoryCopy = new MemoryStream(Convert.FromBase64String(image));
-			try
-			{
-				return Image.FromStream(inMemoryCopy);
-			}
-			finally
-			{
-				if (inMemoryCopy != null) inMemoryCopy.Dispose();
-			}
+			return Image.FromStream(inMemoryCopy);
 		}
 		[Browsable(false)]
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
