@@ -265,4 +265,45 @@ public class CoreTests
 		config.Add(font);
 		Assert.True(Runtime.__SerializeConfig(ref config, "coretests", "unset.xml"));
 	}
+
+	static void WndProc(Control c, int msg)
+	{
+		object[] args = { System.Windows.Forms.Message.Create(c.Handle, msg, IntPtr.Zero, (IntPtr)0x00050005) };
+		typeof(Control).GetMethod("WndProc", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(c, args);
+	}
+
+	[Fact]
+	public void ButtonClickedWithTheMouseRaisesClickOnceAndNotForTheRightButton()
+	{
+		int clicks = 0;
+		TestRuntime.Run(() =>
+		{
+			using (MelmeZo.Controls.Button button = new MelmeZo.Controls.Button())
+			{
+				button.Click += delegate { clicks++; };
+				// Left button down and up, then right button down and up.
+				foreach (int msg in new int[] { 0x201, 0x202, 0x204, 0x205 })
+					WndProc(button, msg);
+			}
+		});
+		Assert.Equal(1, clicks);
+	}
+
+	[Fact]
+	public void ButtonDrawsItsTextInsideItselfWhereverItSits()
+	{
+		TestRuntime.Run(() =>
+		{
+			using (MelmeZo.Controls.Button button = new MelmeZo.Controls.Button() { Text = "XXXX", Bounds = new Rectangle(0, 100, 200, 50) })
+			using (Bitmap bmp = new Bitmap(200, 50))
+			{
+				button.DrawToBitmap(bmp, new Rectangle(Point.Empty, bmp.Size));
+				int drawn = 0;
+				for (int x = 0; x < bmp.Width; x++)
+					for (int y = 0; y < bmp.Height; y++)
+						if (bmp.GetPixel(x, y).A > 0) drawn++;
+				Assert.True(drawn > 20);
+			}
+		});
+	}
 }

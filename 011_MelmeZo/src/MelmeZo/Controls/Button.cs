@@ -37,7 +37,8 @@ namespace MelmeZo.Controls
 
         protected override void OnClick(System.EventArgs e)
         {
-            if(Click != null)
+            // A mouse click raises Click in OnMouseClick, which leaves out the right button.
+            if(Click != null && !(e is MouseEventArgs))
                 Click(this, e);
         }
 
@@ -75,7 +76,7 @@ namespace MelmeZo.Controls
 
         protected override void OnPaint(PaintEventArgs e)
         {
-            e.Graphics.DrawString(Text, this.Font, new SolidBrush(Color.Black),Bounds);
+            e.Graphics.DrawString(Text, this.Font, new SolidBrush(Color.Black),ClientRectangle);
         }
 
         [DebuggerNonUserCode]
