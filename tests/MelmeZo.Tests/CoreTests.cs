@@ -306,4 +306,19 @@ public class CoreTests
 			}
 		});
 	}
+
+	[Fact]
+	public void EmptyDirListBoxTakesAClickAndBackspaceWithoutFailing()
+	{
+		TestRuntime.Run(() =>
+		{
+			using (MelmeZo.Controls.DirListBox dlb = new MelmeZo.Controls.DirListBox())
+			{
+				dlb.CurrentDirectory = null;
+				((MelmeZo.Controls.ListBox)dlb.Controls[0]).RaiseClick();
+				typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(dlb, new object[] { new KeyEventArgs(Keys.Back) });
+				Assert.Null(dlb.CurrentDirectory);
+			}
+		});
+	}
 }

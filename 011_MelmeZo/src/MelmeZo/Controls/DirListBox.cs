@@ -115,7 +115,7 @@ namespace MelmeZo.Controls
 
         protected override void OnKeyDown( KeyEventArgs e ) {
             // Backspace acts as back only when a back entry heads the list.
-            if( e.KeyCode == Keys.Back && this.Items[ 0 ] is ElementBack )
+            if( e.KeyCode == Keys.Back && this.Items.Count > 0 && this.Items[ 0 ] is ElementBack )
                 this.OpenDirectory( ( (ElementBack)this.Items[ 0 ] ).GetFullName );
             base.OnKeyDown( e ); }
 
@@ -326,9 +326,11 @@ namespace MelmeZo.Controls
         private bool SelectionIsDirectory() { return this.SelectedItem.IsDirectory; }
         /// <summary>
         /// A click on a directory, or on the back entry, navigates. A click on a file raises the
-        /// control's own Click.
+        /// control's own Click. A click with no row selected does nothing.
         /// </summary>
         private void Me_Click( object sender, EventArgs e ) {
+            if( SelectedItem == null )
+                return;
             if( SelectionIsDirectory() )
                 OpenDirectory( SelectedItem.GetFullName );
             else
