@@ -321,4 +321,30 @@ public class CoreTests
 			}
 		});
 	}
+
+	[Fact]
+	public void PanelLayoutSurvivesAZeroHeightAndAFirstPrevControl()
+	{
+		TestRuntime.Run(() =>
+		{
+			using (MelmeZo.Controls.Panel panel = new MelmeZo.Controls.Panel() { Size = new Size(200, 60) })
+			{
+				Control first = new Control() { Size = new Size(40, 20), TabIndex = 0 };
+				Control main = new Control() { Size = new Size(40, 20), TabIndex = 1 };
+				Control side = new Control() { Size = new Size(40, 20), TabIndex = 2 };
+				Control left = new Control() { Size = new Size(40, 20), TabIndex = 3 };
+				panel.BeginInit();
+				panel.Controls.AddRange(new Control[] { first, main, side, left });
+				panel.SetDocking(first, MelmeZo.Controls.Panel.DOCK.PrevControl);
+				panel.SetDocking(side, MelmeZo.Controls.Panel.DOCK.PrevControl);
+				panel.SetFaktor(side, 0.5);
+				panel.SetDocking(left, MelmeZo.Controls.Panel.DOCK.Left);
+				panel.EndInit();
+				// At height 1 the side neighbour's height truncates to 0; at 0 the left dock has none.
+				foreach (int height in new int[] { 1, 0, 60 })
+					panel.Height = height;
+				Assert.Equal(new Size(120, 60), left.Size);
+			}
+		});
+	}
 }

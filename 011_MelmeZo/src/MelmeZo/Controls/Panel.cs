@@ -259,14 +259,17 @@ namespace MelmeZo.Controls
                 {
                     case DOCK.Left:
                         // Scales the docked control to the full panel height while keeping its
-                        // aspect ratio, e.g. 40x20 in a 60 high panel becomes 120x60. A control
-                        // with zero height throws DivideByZeroException here.
-                        cl.Control.Size = new Size(cl.Control.Width * Height / cl.Control.Height, this.Height);
+                        // aspect ratio, e.g. 40x20 in a 60 high panel becomes 120x60. A panel of
+                        // zero height leaves the size as it is, so the control never gets zero
+                        // height to divide by on the next layout.
+                        if (Height > 0)
+                            cl.Control.Size = new Size(cl.Control.Width * Height / cl.Control.Height, this.Height);
                         left += cl.Control.Width;
                         LeftControls.Add(cl);
                         break;
                     case DOCK.Right:
-                        cl.Control.Size = new Size(cl.Control.Width * Height / cl.Control.Height, this.Height);
+                        if (Height > 0)
+                            cl.Control.Size = new Size(cl.Control.Width * Height / cl.Control.Height, this.Height);
                         right += cl.Control.Width;
                         RightControls.Add(cl);
                         break;
@@ -280,8 +283,9 @@ namespace MelmeZo.Controls
                         break;
                     case DOCK.PrevControl:
                         // PrevControl attaches to the row created last; if no ordinary control
-                        // came earlier in tab order, rows is empty and the index throws.
-                        rows[rows.Count - 1].AddNextControl(cl);
+                        // came earlier in tab order, there is no row and it is not positioned.
+                        if (rows.Count > 0)
+                            rows[rows.Count - 1].AddNextControl(cl);
                         break;
                     // Every None entry starts a new row; NextControl entries after the last None
                     // entry never get a row and are not positioned.
@@ -326,10 +330,12 @@ namespace MelmeZo.Controls
                     foreach (ControlLayout cl in row.prevControls)
                     {
                         // A neighbour uses its own factor for height and keeps its aspect ratio
-                        // for width, so rows pack left to right from l.
+                        // for width, so rows pack left to right from l. A height that truncates
+                        // to zero leaves its bounds as they are, so no later layout divides by it.
                         int h = (int)(rowsHeight * cl.Faktor);
                         int w = cl.Control.Width * h / cl.Control.Height;
-                        cl.Control.SetBounds(l, top, w, h);
+                        if (h > 0)
+                            cl.Control.SetBounds(l, top, w, h);
                         l += w + border;
                     }
                 }
@@ -341,7 +347,8 @@ namespace MelmeZo.Controls
                         int h = (int)(rowsHeight * cl.Faktor);
                         int w = cl.Control.Width * h / cl.Control.Height;
                         // Next neighbours are placed from the right edge inward, in tab order.
-                        cl.Control.SetBounds(r - w, top, w, h);
+                        if (h > 0)
+                            cl.Control.SetBounds(r - w, top, w, h);
                         r -= w + border;
                     }
                 }
