@@ -24,7 +24,7 @@ namespace MelmeZo.Config
 		/// ArgumentException for an unknown name.
 		/// </summary>
 		[XmlIgnore()]
-		[DefaultValue(typeof(Editor), "KEYBOARD")]
+		[DefaultValue(typeof(Editor.TYP), "KEYBOARD")]
 		public Editor.TYP Editor
 		{
 			get

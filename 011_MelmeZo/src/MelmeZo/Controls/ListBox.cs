@@ -390,7 +390,7 @@ namespace MelmeZo.Controls
             public Font Font;
 
             public FontListItem(Font f)
-                : base(f.FontFamily.ToString())
+                : base(f.FontFamily.Name)
             {
                 Font = f;
             }

@@ -76,18 +76,24 @@ namespace MelmeZo.Forms {
                 this.BackgroundImageLayout = ImageLayout.None;
                 mBackgroundImage = value;
                 // Scales once here, e.g. an 800x480 picture on a 400x240 control becomes 400x240,
-                // so painting needs no stretching.
+                // so painting needs no stretching. The scaled copy it replaces is released.
+                Image oldResized = mBackgroundImageResized;
                 if (mBackgroundImage != null)
                     mBackgroundImageResized = new Bitmap(mBackgroundImage, this.Size);
                 else mBackgroundImageResized = null;
+                if (oldResized != null) oldResized.Dispose();
             }
         }
 
         protected override void OnResize(EventArgs e) {
             base.OnResize(e);
-            // Rescale on every resize, or the picture keeps the previous size.
-            if (mBackgroundImage != null)
+            // Rescale on every resize, or the picture keeps the previous size. The scaled copy it
+            // replaces is released.
+            if (mBackgroundImage != null) {
+                Image oldResized = mBackgroundImageResized;
                 mBackgroundImageResized = new Bitmap(mBackgroundImage, this.Size);
+                if (oldResized != null) oldResized.Dispose();
+            }
         }
 
         protected override void OnPaint(PaintEventArgs e) {
