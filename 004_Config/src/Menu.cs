@@ -91,6 +91,7 @@ namespace Config
 
             // Context menu for component slots and blanks: fixed actions followed by every main
             // component key.
+            mCBList.Clear();
             mCBList.Add("Cancel");
             mCBList.Add("Empty");
             mCBList.Add("Delete");
@@ -106,6 +107,7 @@ namespace Config
 
             // Context menu for submenus, which offers entering the menu instead of assigning a
             // component.
+            mCBMenu.Clear();
             mCBMenu.Add("Cancel");
             mCBMenu.Add("Empty");
             mCBMenu.Add("Delete");
@@ -279,9 +281,11 @@ namespace Config
                         MelmeZo.Menu.MenuItem sub = lstMenu.SelectedItem;
                         sub.Text = "#";
                         sub.Data.Clear();
-                        // Sets the marker shown for submenus. Existing children are kept.
+                        // Sets the marker shown for submenus and drops the component. Existing
+                        // children are kept.
                         sub.Data.Add("Submenu");
                         sub.IsSeperator = false;
+                        sub.Component = null;
                         InitMenu(sub.ParentItem);
                         lstMenu.Select(sub);
                         break;

@@ -100,6 +100,7 @@ public class ConfigTests
 			new MelmeZo.Menu.MenuItem("Tools", "Config.Tools", false),
 			new MelmeZo.Menu.MenuItem("Wlan", "Config.Wlan", false),
 			new MelmeZo.Menu.MenuItem("Position", "Config.Position", false),
+			new MelmeZo.Menu.MenuItem("Regions", "Config.Regions", false),
 		});
 		Open("Config.Menu");
 		Click("Tools");
@@ -109,7 +110,9 @@ public class ConfigTests
 		// Yes has the focus in the confirm box.
 		Car.Until(() => MelmeZo.Forms.Dialog.CurrentDialog is MelmeZo.Forms.MessageBox && MelmeZo.Forms.Dialog.CurrentDialog.ActiveControl != null);
 		TestRuntime.Post(MESSAGES.USER_CLICK);
-		Car.Until(() => MelmeZo.Menu.Items.Count == 2);
+		Car.Until(() => MelmeZo.Menu.Items.Count == 3);
+		Click("Regions");
+		Click("Submenu");
 		Click("Back");
 
 		Assert.True(MelmeZo.Menu.Items[0].IsSeperator);
@@ -117,6 +120,7 @@ public class ConfigTests
 		string saved = File.ReadAllText(PersonalFile("menu.xml"));
 		Assert.Contains("<IsSeperator>true</IsSeperator>", saved);
 		Assert.DoesNotContain("Config.Wlan", saved);
+		Assert.DoesNotContain("Config.Regions", saved);
 		Assert.Contains("<Component>Config.Position</Component>", saved);
 		Assert.Equal(MelmeZo.Menu.Items, TestRuntime.Run(() => List(Components.Loaded["PrireVia.MainMenu"]).Items.Cast<MelmeZo.Menu.MenuItem>().ToList()));
 	}
