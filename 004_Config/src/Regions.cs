@@ -47,6 +47,7 @@ namespace Config
 			mCBList.Add("Empty");
 			mCBList.AddRange(MelmeZo.Components.RegionComponents.Keys); 
 
+			lstRegions.Items.Clear();
 			lstRegions.Items.Add(new MenuItem(MENUITEM_TYP.BACK));
 			foreach (KeyValuePair<String, Skin.Region> kp in Skin.Current.Regions)
 			{
@@ -102,6 +103,8 @@ namespace Config
 				String r = MelmeZo.Forms.ContextMenu.Show(mCBList.ToArray());
 				switch (r)
 				{
+					// A dismissed list returns null and changes nothing either.
+					case null:
 					case "Cancel":
 						break;
 					case "Empty":

@@ -185,8 +185,14 @@ public class ConfigTests
 	public void RegionGetsTheChosenTileOnBack()
 	{
 		Open("Config.Regions");
+		// Loaded again, the screen lists each region once.
+		TestRuntime.Run(() => Components.Current.OnLoaded(EventArgs.Empty));
 		Click("Top left");
 		Click("Clock.Time");
+		// A dismissed list keeps the choice.
+		var dismissed = TestRuntime.Open(() => { List(Components.Current).RaiseClick(); return 0; });
+		TestRuntime.Post(MESSAGES.USER_RIGHT_CLICK);
+		TestRuntime.Result(dismissed);
 		Click("Back");
 		Assert.Equal("Clock.Time", TestRuntime.Run(() => Skin.Current.Regions["Top left"].ComponentName));
 		Assert.True(TestRuntime.Run(() => Components.Loaded["Clock.Time"].Visible));
