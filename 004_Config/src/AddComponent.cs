@@ -21,7 +21,7 @@ namespace Config
         public bool ForceRestart = false;
 
 		/// <summary>
-		/// These are static, so state from one install run stays for the next run of any instance.
+		/// These are static and shared by every instance; each install run starts mtFileNames anew.
 		/// </summary>
 		private static ZIP zipFile = null;
 		private static Runtime.InstallFile xmlFile = null;
@@ -102,6 +102,7 @@ namespace Config
 				case 0:					
 					// Check Zip File
 					String _filename = this.lstFiles.SelectedItem.GetFullName;
+					mtFileNames.Clear();
 					zipFile = new ZIP(_filename);
 					xmlFile = GetInstallFile(zipFile);
 					// Start extract			
@@ -133,7 +134,8 @@ namespace Config
 						this.AddStatus(Language.GetString("Create Directory..."));
 						System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(xmlFile.XMLFile));
 						this.AddCurrentStatus(Language.GetString(" [ok]"));
-						this.AddStatus(Language.GetString("Extract File: ") + System.IO.Path.GetFileName(mtFiles.Peek()));
+						if (mtFiles.Count > 0)
+							this.AddStatus(Language.GetString("Extract File: ") + System.IO.Path.GetFileName(mtFiles.Peek()));
 					}
 					else
 					{

@@ -307,8 +307,9 @@ namespace Config
 
 					string Files = s;
 
-					// The suffix match is case-sensitive.
-					if (Files.EndsWith(".xml"))
+					// The suffix match is case-sensitive. An XML file beside several assemblies is
+					// listed once.
+					if (Files.EndsWith(".xml") && !foundList.Contains(Files))
 					{
 						MelmeZo.Runtime.InstallFile Install = new MelmeZo.Runtime.InstallFile(Files);
 						// Files whose install data has no name are not packages and are skipped.

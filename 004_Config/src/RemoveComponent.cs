@@ -304,7 +304,11 @@ namespace Config
                     else
                     {
                         AddCurrentStatus(MelmeZo.Language.GetString(" [ok]"));
-                        AddStatus(MelmeZo.Language.GetString("Delete File: ") + mtFiles.Peek().Name);
+                        // With no file to delete, the first row is the package folder's.
+                        if (mtFiles.Count > 0)
+                            AddStatus(MelmeZo.Language.GetString("Delete File: ") + mtFiles.Peek().Name);
+                        else
+                            AddStatus(MelmeZo.Language.GetString("Delete Directory: ") + mtDirectories.Peek().Name);
                     }
                     break;
 
@@ -395,8 +399,8 @@ namespace Config
                 this.DialogResult = System.Windows.Forms.DialogResult.Cancel;
                 this.Close();
             }
-            // Start deleting
-            else
+            // Start deleting, unless it has started already
+            else if (!pgStatus.Visible)
             {
                 // Resets the step counter and empties the rows so row index and Value stay in
                 // step.

@@ -259,7 +259,8 @@ public class ConfigTests
 	/// <summary>
 	/// Program for the package test, started from a copy of out/: installs the zip given as its
 	/// argument with AddComponent, then removes it with RemoveComponent, printing the state after
-	/// each: the DLL's file, its component, and the menu's second entry.
+	/// each: the DLL's file, its component, and the menu's second entry. Between, it installs and
+	/// removes a package of no files; the removal of the first gets a second click while it runs.
 	/// </summary>
 	const string Driver = @"
 using System; using System.IO; using System.Threading; using System.Windows.Forms; using MelmeZo;
@@ -271,7 +272,7 @@ static class Driver
 		foreach (Control x in c.Controls) { if (t.IsInstanceOfType(x)) return x; Control y = Find(x, t); if (y != null) return y; }
 		return null;
 	}
-	static void Click(Func<Form> make, string dir, string row)
+	static Form Click(Func<Form> make, string dir, string row)
 	{
 		Form dlg = null;
 		Runtime.Form.BeginInvoke(new MethodInvoker(() => { dlg = make(); dlg.ShowDialog(); }));
@@ -282,7 +283,9 @@ static class Driver
 			else ((MelmeZo.Controls.ListBox)Find(dlg, typeof(MelmeZo.Controls.ListBox))).Select(row);
 			return null; });
 		MelmeZo.Message.PostMessage(null, MelmeZo.Message.MESSAGES.USER_CLICK);
+		if (row == ""Delete"") Runtime.Form.BeginInvoke(new MethodInvoker(() => Runtime.Form.BeginInvoke(new MethodInvoker(() => MelmeZo.Message.PostMessage(null, MelmeZo.Message.MESSAGES.USER_CLICK)))));
 		while (!(bool)On(() => dlg.IsDisposed || !dlg.Visible)) Thread.Sleep(100);
+		return dlg;
 	}
 	static string State()
 	{
@@ -297,8 +300,12 @@ static class Driver
 			On(() => { MelmeZo.Menu.Items.Insert(1, new MelmeZo.Menu.MenuItem(true)); return null; });
 			Click(() => new Config.AddComponent(), Path.GetDirectoryName(zip), Path.GetFileName(zip));
 			Console.WriteLine(""added "" + State());
-			Click(() => new Config.RemoveComponent() { XMLFile = Path.Combine(Application.StartupPath, ""Demo/demo.xml"") }, null, ""Delete"");
-			Console.WriteLine(""removed "" + State());
+			Click(() => new Config.AddComponent(), Path.GetDirectoryName(zip), ""empty.zip"");
+			Console.WriteLine(""again "" + On(() => MelmeZo.Menu.Items.FindAll(m => m.Component == ""Demo.Demo"").Count));
+			Click(() => new Config.RemoveComponent() { XMLFile = Path.Combine(Application.StartupPath, ""empty.xml"") }, null, ""Delete"");
+			Console.WriteLine(""emptied "" + Directory.Exists(Path.Combine(Application.StartupPath, ""Empty"")));
+			Form r = Click(() => new Config.RemoveComponent() { XMLFile = Path.Combine(Application.StartupPath, ""Demo/demo.xml"") }, null, ""Delete"");
+			Console.WriteLine(""removed "" + State() + "" "" + On(() => ((MelmeZo.Controls.ListBox)Find(r, typeof(MelmeZo.Controls.ListBox))).Items.Count));
 		}
 		catch (Exception e) { Console.WriteLine(e); }
 		Runtime.Form.BeginInvoke(new MethodInvoker(Runtime.Form.Close));
@@ -333,6 +340,7 @@ static class Driver
 		}
 		Directory.CreateDirectory(pkg);
 		File.WriteAllText(Path.Combine(pkg, "demo.xml"), "<install type=\"module\"><name>Demo</name><files><filename>Demo.dll</filename><filename>demo.xml</filename></files></install>");
+		File.WriteAllText(Path.Combine(prog, "empty.xml"), "<install type=\"module\"><name>Empty</name><files /></install>");
 		string melmezo = Path.Combine(prog, "MelmeZo.exe");
 		Compile(Path.Combine(pkg, "Demo.dll"), "namespace Demo { public class Demo : MelmeZo.Forms.Component { } }", melmezo);
 		Compile(Path.Combine(prog, "Driver.exe"), Driver, melmezo, Path.Combine(prog, "Config/Config.dll"));
@@ -340,6 +348,7 @@ static class Driver
 		string zip = Path.Combine(root, "home/Documents/demo.zip");
 		Directory.CreateDirectory(Path.GetDirectoryName(zip));
 		Process.Start(new ProcessStartInfo("zip", "-jq " + zip + " " + pkg + "/demo.xml " + pkg + "/Demo.dll") { UseShellExecute = false }).WaitForExit();
+		Process.Start(new ProcessStartInfo("zip", "-jq " + Path.GetDirectoryName(zip) + "/empty.zip " + prog + "/empty.xml") { UseShellExecute = false }).WaitForExit();
 
 		ProcessStartInfo psi = new ProcessStartInfo("mono", Path.Combine(prog, "Driver.exe") + " " + zip) { UseShellExecute = false, RedirectStandardOutput = true };
 		psi.EnvironmentVariables["HOME"] = Path.Combine(root, "home");
@@ -352,6 +361,8 @@ static class Driver
 			output = read.Result;
 		}
 		Assert.Contains("added True True Demo.Demo False", output);
-		Assert.Contains("removed False False  True", output);
+		Assert.Contains("again 1", output);
+		Assert.Contains("emptied False", output);
+		Assert.Contains("removed False False  True 5", output);
 	}
 }
