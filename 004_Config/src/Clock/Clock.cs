@@ -244,7 +244,10 @@ namespace Clock
 			DateTime Current = System.DateTime.Now;
 
 			if (this.lstMain.SelectedItem == null)
+			{
+				mfUpdate = false;
 				return;
+			}
 
 			// Posted only after the clock is set; returning through the back item posts nothing.
 			MSG_DATETIME msg = new MSG_DATETIME();
@@ -275,11 +278,11 @@ namespace Clock
 
 
 				// Each delta uses the already-shifted value: from 2020-03-10, picking 2021/4/15
-				// gives Mar 15, then Apr 15, then 2021-04-15. AddMonths and AddYears clamp the day
-				// to the target month's length.
-				Current = Current.AddDays(Convert.ToInt32(Day) - Current.Day);
-				Current = Current.AddMonths(Convert.ToInt32(Month) - Current.Month);
+				// gives 2021-03-10, then Apr 10, then 2021-04-15. AddYears and AddMonths clamp the
+				// day to the target month's length, so the day goes last and cannot overflow it.
 				Current = Current.AddYears(Convert.ToInt32(Year) - Current.Year);
+				Current = Current.AddMonths(Convert.ToInt32(Month) - Current.Month);
+				Current = Current.AddDays(Convert.ToInt32(Day) - Current.Day);
 
 				msg.NewDate = Current;
 
