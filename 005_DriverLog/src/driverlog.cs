@@ -288,13 +288,11 @@ namespace DriverLog
                     break;
 
                 case MESSAGES.MSG_DARKNIGHT_CHANGED:
-                    // The handler of whichever list is visible is re-run so it repaints after the
-                    // day/night change. The sender and null arguments are not read by the
-                    // handlers.
-                    if (drvlogMain.Visible == true) drvlogMain_Click(drvlogMain, null);
-                    if (drvinfo.Visible == true) drvinfo_Click(drvlogMain, null);
-                    if (drveingabe.Visible == true) drveingabe_Click(drvlogMain, null);
-                    if (mainTargets.Visible == true) mainTargets_Click(drvlogMain, null);
+                    // Whichever list is visible repaints after the day/night change.
+                    if (drvlogMain.Visible == true) drvlogMain.Refresh();
+                    if (drvinfo.Visible == true) drvinfo.Refresh();
+                    if (drveingabe.Visible == true) drveingabe.Refresh();
+                    if (mainTargets.Visible == true) mainTargets.Refresh();
                     break;
             }
             // The message is always passed on to the base, whether handled here or not.

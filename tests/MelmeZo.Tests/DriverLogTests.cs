@@ -37,6 +37,8 @@ public class DriverLogTests
 		Assert.True(main.Visible);
 
 		Car.Click(main, "Start");
+		// A day/night change only repaints: the trip keeps running.
+		TestRuntime.Post(MelmeZo.Message.MESSAGES.MSG_DARKNIGHT_CHANGED);
 		File.AppendAllText(file, "Latitude=48;Longitude=11\nLatitude=49;Longitude=11\n");
 		Car.Until(() => Km(info) > 0);
 		Assert.InRange(Km(info), 111.3, 111.4);
