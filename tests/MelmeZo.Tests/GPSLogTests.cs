@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using MelmeZo.Forms;
 using Xunit;
 using static MelmeZo.Message;
@@ -59,7 +60,7 @@ public class GPSLogTests
 		Directory.CreateDirectory(dir);
 		Directory.SetCurrentDirectory(dir);
 		System.Environment.SetEnvironmentVariable("XDG_MUSIC_DIR", Path.Combine(TestRuntime.Home, "Music"));
-		try
+		void Save()
 		{
 			var save = TestRuntime.Open(() => { select.Select("Save"); select.RaiseClick(); return 0; });
 			TestRuntime.Post(MESSAGES.SELECT_BUTTON);
@@ -67,6 +68,17 @@ public class GPSLogTests
 			Car.Until(() => Dialog.CurrentDialog is MessageBox && Dialog.CurrentDialog.ActiveControl != null);
 			TestRuntime.Post(MESSAGES.USER_CLICK);
 			TestRuntime.Result(save);
+		}
+		try
+		{
+			// Folders under the names of the next minute's files make the save fail: the box
+			// that tells it is answered, and no file is written.
+			string[] taken = Enumerable.Range(0, 60).Select(i => Path.Combine(dir, System.DateTime.Now.AddSeconds(i).ToString("dd.MM.yyyy HH-mm-ss") + ".kml")).ToArray();
+			foreach (string d in taken) Directory.CreateDirectory(d);
+			Save();
+			Assert.Empty(Directory.GetFiles(dir, "*.kml"));
+			foreach (string d in taken) Directory.Delete(d);
+			Save();
 		}
 		finally
 		{

@@ -279,10 +279,11 @@ namespace Clock
 
 				// Each delta uses the already-shifted value: from 2020-03-10, picking 2021/4/15
 				// gives 2021-03-10, then Apr 10, then 2021-04-15. AddYears and AddMonths clamp the
-				// day to the target month's length, so the day goes last and cannot overflow it.
+				// day to the target month's length, so the day goes last; a day past the month's
+				// end, such as 31 for April, gives its last day.
 				Current = Current.AddYears(Convert.ToInt32(Year) - Current.Year);
 				Current = Current.AddMonths(Convert.ToInt32(Month) - Current.Month);
-				Current = Current.AddDays(Convert.ToInt32(Day) - Current.Day);
+				Current = Current.AddDays(Math.Min(Convert.ToInt32(Day), DateTime.DaysInMonth(Current.Year, Current.Month)) - Current.Day);
 
 				msg.NewDate = Current;
 
