@@ -87,13 +87,9 @@ namespace MelmeZo.Forms {
 
         protected override void OnResize(EventArgs e) {
             base.OnResize(e);
-            // Rescale on every resize, or the picture keeps the previous size. The scaled copy it
-            // replaces is released.
-            if (mBackgroundImage != null) {
-                Image oldResized = mBackgroundImageResized;
-                mBackgroundImageResized = new Bitmap(mBackgroundImage, this.Size);
-                if (oldResized != null) oldResized.Dispose();
-            }
+            // Rescale on every resize, or the picture keeps the previous size.
+            if (mBackgroundImage != null)
+                BackgroundImage = mBackgroundImage;
         }
 
         protected override void OnPaint(PaintEventArgs e) {
