@@ -848,17 +848,17 @@ namespace BMWIBus
 
         public static bool CheckMsgCode(byte[] msgcode)
         {
-            byte pariavel = msgcode[0];
+            byte checksum = msgcode[0];
 
             // XOR runs over every byte except the last, which must equal the result; a frame whose
             // bytes all XOR to zero therefore passes.
             for (int i = 1; i <= msgcode.Length - 2; i++)
             {
                 byte b = msgcode[i];
-                pariavel ^= b;
+                checksum ^= b;
             }
 
-            if (msgcode[msgcode.Length - 1] == pariavel)
+            if (msgcode[msgcode.Length - 1] == checksum)
             {
                 return true;
             }
@@ -869,15 +869,15 @@ namespace BMWIBus
         // CreateCheckSum returns the XOR checksum byte of an IBus message
         public static byte CreateCheckSum(byte[] msgcode)
         {
-            byte pariavel = msgcode[0];
+            byte checksum = msgcode[0];
 
             // Unlike CheckMsgCode, this XORs every byte passed in, so the caller passes the frame
             // without its checksum byte.
             for (int i = 1; i <= msgcode.Length - 1; i++)
             {
-                pariavel ^= msgcode[i];
+                checksum ^= msgcode[i];
             }
-            return pariavel;
+            return checksum;
         }
 
         static Dictionary<int, string> IBusDevices = new Dictionary<int, string>();
