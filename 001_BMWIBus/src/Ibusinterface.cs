@@ -237,12 +237,12 @@ namespace BMWIBus
                     // A frame is source, length, destination, data, checksum; the length byte
                     // counts everything after itself, so the whole frame is length + 2 bytes.
                     // Example: length 0x04 gives a 6-byte frame.
-                    int cacheSize = ByteCache[1] + 2;
+                    int frameSize = ByteCache[1] + 2;
 
-                    if (ByteCache.Count >= cacheSize)
+                    if (ByteCache.Count >= frameSize)
                     {
-                        byte[] buffer = ByteCache.GetRange(0, cacheSize).ToArray();
-                        ByteCache.RemoveRange(0, cacheSize);
+                        byte[] buffer = ByteCache.GetRange(0, frameSize).ToArray();
+                        ByteCache.RemoveRange(0, frameSize);
                         if (CheckMsgCode(buffer))
                         {
                             IBusMessage tMessage = new IBusMessage(buffer);                            
@@ -278,7 +278,7 @@ namespace BMWIBus
                         // An incomplete frame waits for more bytes, but a declared size above 70
                         // is taken as garbage and discarded so the cache cannot grow waiting for a
                         // frame that never completes.
-                        if (cacheSize > 70)
+                        if (frameSize > 70)
                             ByteCache.Clear();
 
                         return;
