@@ -38,7 +38,7 @@ namespace BMWIBus
 
         #region Timeout & Hybernate
 
-        public const long TIME_OUT_TICKS = 10000000;
+        public const long TIME_OUT_TICKS = TimeSpan.TicksPerSecond;
         public static long TimeOutTicks = TIME_OUT_TICKS;
         public static int HybernateTimeOut = 7;
         public static bool ForceResetSerialPortAfterHybernate = false;
