@@ -239,7 +239,7 @@ namespace BMWIBus
                 while (ByteCache.Count > 1)
                 {
                     // Byte count for the whole message
-                    int count = (int)ByteCache[1] + 2;
+                    int count = ByteCache[1] + 2;
                     // A partial frame stays in the cache until more bytes arrive. A claimed length
                     // that would give more than 70 bytes is treated as garbage and dropped, so the
                     // cache cannot wait forever.
@@ -750,8 +750,8 @@ namespace BMWIBus
         /// </summary>
         public static string GetSenderByIBusMessage(byte[] msgcode)
         {
-            if (IBusDevices.ContainsKey((int)msgcode[0]))
-                return IBusDevices[(int)msgcode[0]];
+            if (IBusDevices.ContainsKey(msgcode[0]))
+                return IBusDevices[msgcode[0]];
             return "Unknown";
         }
         /// <summary>
@@ -761,8 +761,8 @@ namespace BMWIBus
         {
             // Unlike the sender lookup, this checks the length first, so a frame of fewer than
             // three bytes gives "Unknown".
-            if (msgcode.Length > 2 && IBusDevices.ContainsKey((int)msgcode[2]))
-                return IBusDevices[(int)msgcode[2]];
+            if (msgcode.Length > 2 && IBusDevices.ContainsKey(msgcode[2]))
+                return IBusDevices[msgcode[2]];
             return "Unknown";
         }
         /// <summary>
