@@ -557,7 +557,7 @@ namespace BMWIBus
                 catch (Exception)
                 { }
                 if (mSendMessages.Count > 0)
-                    mSendMessageTimer.Change(10, -1);
+                    mSendMessageTimer.Change(10, Timeout.Infinite);
                 fInCallBack = false;
             }
         }
