@@ -430,11 +430,9 @@ namespace BMWIBus
                             mlstSerialPorts.Enqueue(mtSerialPort);
                             mlstSerialPorts.Enqueue(mtSerialPort);
                         }
-                        string tPort;
                         foreach (string s in System.IO.Ports.SerialPort.GetPortNames())
                         {
-                            tPort = s;
-                            mlstSerialPorts.Enqueue(tPort);
+                            mlstSerialPorts.Enqueue(s);
                         }
                         // With no ports at all the worker thread ends, and Open(string) must be
                         // called again.
