@@ -258,8 +258,8 @@ namespace BMWIBus
                     // is unknown. Parsing resumes with the next bytes received.
                     if (CheckMsgCode(newMessage))
                     {
-                        IBusMessage a = new IBusMessage(newMessage);
-                        mMessageQueue.Enqueue(a); // enqueue fifo
+                        IBusMessage message = new IBusMessage(newMessage);
+                        mMessageQueue.Enqueue(message); // enqueue fifo
                         // Connected is raised only for the first valid frame since Init. After
                         // that IsPackageTimeOut stops timing out while a handler is attached.
                         if (!mfFirstPackageReceived)
