@@ -134,19 +134,19 @@ namespace IBusTester
       base.OnLoaded( e );
 
       List<String> list = new List<String>();
-      String[] sender = (String[])Config["SENDER"].Value;
+      String[] names = (String[])Config["SENDER"].Value;
 
-      if ( sender != null )
+      if ( names != null )
       {
-        foreach ( String name in sender )
+        foreach ( String name in names )
           if ( mIgnoreSender.Contains( name ) )
             mIgnoreSender[name].Status = true;
       }
 
-      sender = (String[])Config["RECEIVER"].Value;
-      if ( sender != null )
+      names = (String[])Config["RECEIVER"].Value;
+      if ( names != null )
       {
-        foreach ( String name in sender )
+        foreach ( String name in names )
           if ( mIgnoreReceiver.Contains( name ) )
             mIgnoreReceiver[name].Status = true;
       }
