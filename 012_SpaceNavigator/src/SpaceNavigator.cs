@@ -220,14 +220,14 @@ namespace SpaceNavigator
 
             // Push/pull uses the Y translation. The comparisons are strict, so a value exactly
             // equal to the threshold sends nothing.
-            int T1 =(int)oSensor.Translation.Y;
+            int iPushPull =(int)oSensor.Translation.Y;
             // Neigung vor/zurück
-            int T2 = (int) (oSensor.Rotation.Angle * oSensor.Rotation.X);
+            int iUpDown = (int) (oSensor.Rotation.Angle * oSensor.Rotation.X);
             // Multiplying the angle by the axis component gives a signed amount of turn about that
-            // axis. The int cast truncates toward zero. For example, Angle 40 with X 0.5 gives T2
-            // = 20, which is over the default 16 and sends the "Tilt Backward" command.
-            int T3 = (int)(oSensor.Rotation.Angle * oSensor.Rotation.Y);
-            int T4 = (int)(oSensor.Rotation.Angle * oSensor.Rotation.Z);
+            // axis. The int cast truncates toward zero. For example, Angle 40 with X 0.5 gives
+            // iUpDown = 20, which is over the default 16 and sends the "Tilt Backward" command.
+            int iRotLeftRight = (int)(oSensor.Rotation.Angle * oSensor.Rotation.Y);
+            int iLeftRight = (int)(oSensor.Rotation.Angle * oSensor.Rotation.Z);
 
                 // mtsLastCommand holds the earliest time the next command may be sent. Every
                 // branch moves it to now plus the delay, so at most one command goes out per
@@ -238,42 +238,42 @@ namespace SpaceNavigator
                     // The else-if order sets the priority: forward/back tilt first, then rotation,
                     // then left/right tilt, then push/pull. Only the first axis over its threshold
                     // sends a command for each event.
-                    if (T2 > iThresholdUD && mtsLastCommand < DateTime.Now)
+                    if (iUpDown > iThresholdUD && mtsLastCommand < DateTime.Now)
                     {
                         mtsLastCommand = DateTime.Now.AddMilliseconds(dDelay);
                         processInput(sCtrlDown);
                     }
-                    else if (T2 < (-1 * iThresholdUD) && mtsLastCommand < DateTime.Now)
+                    else if (iUpDown < (-1 * iThresholdUD) && mtsLastCommand < DateTime.Now)
                     {
                         mtsLastCommand = DateTime.Now.AddMilliseconds(dDelay);
                         processInput(sCtrlUp);
                     }
-                    else if (T3 > iThresholdRotLR && mtsLastCommand < DateTime.Now)
+                    else if (iRotLeftRight > iThresholdRotLR && mtsLastCommand < DateTime.Now)
                     {
                         mtsLastCommand = DateTime.Now.AddMilliseconds(dDelay);
                         processInput(sCtrlRotRight);
                     }
-                    else if (T3 < (-1 * iThresholdRotLR) && mtsLastCommand < DateTime.Now)
+                    else if (iRotLeftRight < (-1 * iThresholdRotLR) && mtsLastCommand < DateTime.Now)
                     {
                         mtsLastCommand = DateTime.Now.AddMilliseconds(dDelay);
                         processInput(sCtrlRotLeft);
                     }
-                    else if (T4 > iThresholdLR && mtsLastCommand < DateTime.Now)
+                    else if (iLeftRight > iThresholdLR && mtsLastCommand < DateTime.Now)
                     {
                         mtsLastCommand = DateTime.Now.AddMilliseconds(dDelay);
                         processInput(sCtrlLeft);
                     }
-                    else if (T4 < (-1 * iThresholdLR) && mtsLastCommand < DateTime.Now)
+                    else if (iLeftRight < (-1 * iThresholdLR) && mtsLastCommand < DateTime.Now)
                     {
                         mtsLastCommand = DateTime.Now.AddMilliseconds(dDelay);
                         processInput(sCtrlRight);
                     }
-                    else if (T1 > iThresholdPP && mtsLastCommand < DateTime.Now)
+                    else if (iPushPull > iThresholdPP && mtsLastCommand < DateTime.Now)
                     {
                         mtsLastCommand = DateTime.Now.AddMilliseconds(dDelay);
                         processInput(sCtrlPull);
                     }
-                    else if (T1 < (-1 * iThresholdPP) && mtsLastCommand < DateTime.Now)
+                    else if (iPushPull < (-1 * iThresholdPP) && mtsLastCommand < DateTime.Now)
                     {
                         mtsLastCommand = DateTime.Now.AddMilliseconds(dDelay);
                         processInput(sCtrlPush);
