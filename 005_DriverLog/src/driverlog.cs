@@ -217,12 +217,11 @@ namespace DriverLog
             // the cosine at 1, because rounding for two equal points can push it just above 1, and
             // Acos would then return NaN and poison the running total. For example, one degree of
             // latitude apart gives 6378.137 * 0.0174533, about 111.3 km.
-            double result = eradius * Math.Acos(Math.Min(1.0,
+            return eradius * Math.Acos(Math.Min(1.0,
                 Math.Sin(Latitude2) * Math.Sin(Latitude)
                 + Math.Cos(Latitude2) * Math.Cos(Latitude)
             * Math.Cos(Longitude2 - Longitude)
                 ));
-            return result;
         }
 
         private void Rechnen(ulong count)
