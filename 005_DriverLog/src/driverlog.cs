@@ -206,7 +206,7 @@ namespace DriverLog
         private double GetDistance(double Latitude1, double Longitude1, double Latitude, double Longitude)
         {
             // Pi and the Earth radius in km are both in double precision.
-            const double pi = 3.141592653589793;
+            const double pi = Math.PI;
             const double eradius = 6378.13720703125;
 
             Latitude = Latitude * pi / (double)180;
