@@ -72,7 +72,7 @@ namespace GPSLog
             {
                 // The stored list replaces the in-memory list, so points recorded before loading
                 // would be dropped.
-                this.mtGPS = new List<string>(((string[])((MelmeZo.Config.StringListConfigElement)Config["GPS"]).Value));
+                this.mtGPS = new List<string>(((MelmeZo.Config.StringListConfigElement)Config["GPS"]).Value);
                 foreach (string t in this.mtGPS)
                 {
                     // Stored points run from oldest to newest, so inserting each at the top lists
@@ -83,7 +83,7 @@ namespace GPSLog
                 this.lstLog.Refresh();
             }
             if (Config["MARKER"] != null && Config["MARKER"].Value != null)
-                this.mtMarker = new List<MelmeZo.Config.StringDictionaryConfigElement.ValueItem>(((MelmeZo.Config.StringDictionaryConfigElement.ValueItem[])((MelmeZo.Config.StringDictionaryConfigElement)Config["MARKER"]).Value));
+                this.mtMarker = new List<MelmeZo.Config.StringDictionaryConfigElement.ValueItem>(((MelmeZo.Config.StringDictionaryConfigElement)Config["MARKER"]).Value);
         }
 
         public override bool OnMessage(MelmeZo.Message.MSG msg)
