@@ -36,31 +36,4 @@ namespace Clock
 			e.Graphics.DrawString(Convert.ToString(DateTime.Now.ToShortTimeString()), Skin.Current.ScaledFont(Skin.FontStyle.FORM, _rect), new SolidBrush(Skin.Current.Color[Skin.ColorTyp.TEXTCOLOR]), this.ClientRectangle, _stringFormat);
 		}
 	}
-
-    /// <summary>
-    /// Tile showing the current short date, redrawn on the same 200 ms timer.
-    /// </summary>
-    public class Date : Component, NoMainRegion, SpecialRegion
-    {
-        private ReDrawTimer mTimer;
-
-        public Date()
-        {
-            Padding = new Padding(5);
-            mTimer = new ReDrawTimer(this, 200);
-        }
-
-        protected override void OnPaint(PaintEventArgs e)
-        {
-			// Text Format
-			StringFormat _stringFormat = new StringFormat();
-			_stringFormat.LineAlignment = AlignmentVertical;
-			_stringFormat.Alignment = AlignmentHorizontal;
-			e.Graphics.TextRenderingHint = System.Drawing.Text.TextRenderingHint.AntiAlias;            	
-
-            Rectangle _rect = this.ClientRectangle;			
-			_rect.Inflate(0, -4);	
-            e.Graphics.DrawString(Convert.ToString(DateTime.Now.ToShortDateString()), Skin.Current.ScaledFont(Skin.FontStyle.FORM, _rect), new SolidBrush(Skin.Current.Color[Skin.ColorTyp.TEXTCOLOR]), this.ClientRectangle, _stringFormat);
-        }
-    }
 }
