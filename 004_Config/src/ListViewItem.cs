@@ -55,7 +55,7 @@ namespace Config
 
 		public void Save() 
 		{
-			Object _object = (Object) ConfigElements;
+			Object _object = ConfigElements;
 			Runtime.SerializeObject(ref _object, ConfigSubFolder, ConfigFileName);
 		}
 

@@ -170,7 +170,7 @@ namespace Config
 		/// Back in a log's detail view returns to the file list. It is compared by reference, so
 		/// this boxed object is itself the marker.
 		/// </summary>
-		private object LEAVE = (object)1;
+		private object LEAVE = 1;
 
 		public LogViewer()
 			: base()

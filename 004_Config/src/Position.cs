@@ -17,10 +17,10 @@ namespace Config
 	{
 		private System.ComponentModel.IContainer components;
         internal MelmeZo.Controls.Menu lstTools;
-		private MelmeZo.Menu.MenuItem mLeft = new MelmeZo.Menu.MenuItem((String) "Left");
-		private MelmeZo.Menu.MenuItem mTop = new MelmeZo.Menu.MenuItem((String) "Top");
-		private MelmeZo.Menu.MenuItem mWidth = new MelmeZo.Menu.MenuItem((String) "Width");
-		private MelmeZo.Menu.MenuItem mHeight = new MelmeZo.Menu.MenuItem((String) "Height");
+		private MelmeZo.Menu.MenuItem mLeft = new MelmeZo.Menu.MenuItem("Left");
+		private MelmeZo.Menu.MenuItem mTop = new MelmeZo.Menu.MenuItem("Top");
+		private MelmeZo.Menu.MenuItem mWidth = new MelmeZo.Menu.MenuItem("Width");
+		private MelmeZo.Menu.MenuItem mHeight = new MelmeZo.Menu.MenuItem("Height");
 
 
 		public Position()
@@ -33,10 +33,10 @@ namespace Config
 		public override void OnLoaded(EventArgs e)
 		{
 			// Readout the Configuration Values
-			this.mLeft.Data.Add((String) Runtime.Form.Left.ToString());
-			this.mTop.Data.Add((String) Runtime.Form.Top.ToString());
-			this.mWidth.Data.Add((String) Runtime.Form.Width.ToString());
-			this.mHeight.Data.Add((String) Runtime.Form.Height.ToString());
+			this.mLeft.Data.Add(Runtime.Form.Left.ToString());
+			this.mTop.Data.Add(Runtime.Form.Top.ToString());
+			this.mWidth.Data.Add(Runtime.Form.Width.ToString());
+			this.mHeight.Data.Add(Runtime.Form.Height.ToString());
 
 			// Create Items
 			lstTools.Items.Clear();

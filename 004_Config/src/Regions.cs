@@ -61,7 +61,7 @@ namespace Config
 					}
 					else
 					{
-						item.Data.Add((String)r.ComponentName);
+						item.Data.Add(r.ComponentName);
 					}
 					lstRegions.Items.Add(item);
 				}

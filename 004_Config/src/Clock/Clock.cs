@@ -191,8 +191,8 @@ namespace Clock
 					wHour = (ushort)time.Hour;
 					wMinute = (ushort)time.Minute;
 					// Seconds and milliseconds are always set to zero.
-					wSecond = (ushort)0;
-					wMilliseconds = (ushort)0;
+					wSecond = 0;
+					wMilliseconds = 0;
 				}
 
 				public DateTime ToDateTime()
