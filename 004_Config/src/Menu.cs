@@ -304,9 +304,8 @@ namespace Config
                         // one drops the item's children.
                         lstMenu.SelectedItem.Component = cbChoice;
                         lstMenu.SelectedItem.Data.Add(cbChoice);
-                        System.Collections.Generic.Dictionary<string, Type> kd = MelmeZo.Components.All;
                         // The row shows the type name of the chosen component.
-                        lstMenu.SelectedItem.Text = kd[lstMenu.SelectedItem.Component].Name;
+                        lstMenu.SelectedItem.Text = MelmeZo.Components.All[lstMenu.SelectedItem.Component].Name;
                         break;
                 }
             }

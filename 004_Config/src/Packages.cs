@@ -302,10 +302,8 @@ namespace Config
 
 				string LibDir = System.IO.Path.GetDirectoryName(lib);
 
-				foreach (string s in System.IO.Directory.GetFiles(LibDir, "*"))
+				foreach (string Files in System.IO.Directory.GetFiles(LibDir, "*"))
 				{
-
-					string Files = s;
 
 					// The suffix match is case-sensitive. An XML file beside several assemblies is
 					// listed once.
