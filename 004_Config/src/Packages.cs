@@ -302,18 +302,18 @@ namespace Config
 
 				string LibDir = System.IO.Path.GetDirectoryName(lib);
 
-				foreach (string Files in System.IO.Directory.GetFiles(LibDir, "*"))
+				foreach (string file in System.IO.Directory.GetFiles(LibDir, "*"))
 				{
 
 					// The suffix match is case-sensitive. An XML file beside several assemblies is
 					// listed once.
-					if (Files.EndsWith(".xml") && !foundList.Contains(Files))
+					if (file.EndsWith(".xml") && !foundList.Contains(file))
 					{
-						MelmeZo.Runtime.InstallFile Install = new MelmeZo.Runtime.InstallFile(Files);
+						MelmeZo.Runtime.InstallFile Install = new MelmeZo.Runtime.InstallFile(file);
 						// Files whose install data has no name are not packages and are skipped.
 						if (Install.Name != "")
 						{
-							foundList.Add(Files);
+							foundList.Add(file);
 
 							items.Add(new MenuItem(new Package(Install, lib)));
 						}
@@ -322,16 +322,16 @@ namespace Config
 			}
 
 
-			foreach (string Files in System.IO.Directory.GetFiles(Application.StartupPath, "*", System.IO.SearchOption.AllDirectories))
+			foreach (string file in System.IO.Directory.GetFiles(Application.StartupPath, "*", System.IO.SearchOption.AllDirectories))
 			{
-				if (Files.EndsWith(".xml"))
+				if (file.EndsWith(".xml"))
 				{
-					if (!foundList.Contains(Files))
+					if (!foundList.Contains(file))
 					{
-						MelmeZo.Runtime.InstallFile Install = new MelmeZo.Runtime.InstallFile(Files);
+						MelmeZo.Runtime.InstallFile Install = new MelmeZo.Runtime.InstallFile(file);
 						if (Install.Name != "")
 						{
-							foundList.Add(Files);
+							foundList.Add(file);
 							items.Add(new MenuItem(new Package(Install, "")));
 						}
 					}
