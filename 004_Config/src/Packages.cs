@@ -258,7 +258,7 @@ namespace Config
 
 		class Package
 		{
-			public string miName;
+			public string mtName;
 			public string XMLFilename;
 			public string PackageFilename;
 
@@ -272,14 +272,14 @@ namespace Config
 
 			public Package(string Name, string XMLFilename, string PackageFilename)
 			{
-				miName = Name;
+				mtName = Name;
 				this.XMLFilename = XMLFilename;
 				this.PackageFilename = PackageFilename;
 			}
 
 			public override string ToString()
 			{
-				return miName;
+				return mtName;
 			}
 		}
 
