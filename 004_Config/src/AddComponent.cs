@@ -187,7 +187,7 @@ namespace Config
                                         // only for the new ones
                                         if (mtFileNames.Contains(System.Environment.OSVersion.Platform == PlatformID.Unix ? MelmeZo.Components.AssemblyFile(t.Value) : MelmeZo.Components.AssemblyFile(t.Value).ToLower()))
                                         {
-                                            Boolean tIsNotListed = false;
+                                            Boolean tIsListed = false;
 
                                             String _componentName = t.Value.FullName.Substring(t.Value.FullName.LastIndexOf('.') + 1);
                                             foreach (MelmeZo.Menu.MenuItem item in MelmeZo.Menu.Items)
@@ -197,12 +197,12 @@ namespace Config
                                                     item.IsSeperator = false;
                                                     item.Component = t.Value.FullName;
                                                     item.Text = _componentName;
-                                                    tIsNotListed = true;
+                                                    tIsListed = true;
 
                                                     break;
                                                 }											
                                             }
-                                            if (!tIsNotListed)
+                                            if (!tIsListed)
                                                 MelmeZo.Menu.Items.Add(new MelmeZo.Menu.MenuItem(_componentName, t.Value.FullName, false));
                                         }
                                     }
@@ -268,21 +268,21 @@ namespace Config
 				{
 					String _temp = System.IO.Path.GetTempFileName();
 					zFile.Save(_entry, _temp);
-					Runtime.InstallFile _installb = new Runtime.InstallFile(_temp);
-					switch (_installb.Type)
+					Runtime.InstallFile _installFile = new Runtime.InstallFile(_temp);
+					switch (_installFile.Type)
 					{
 						case "module":
-							_installb.XMLFile = System.IO.Path.Combine(System.IO.Path.Combine(System.Windows.Forms.Application.StartupPath, _installb.Name), _entry.Name);
+							_installFile.XMLFile = System.IO.Path.Combine(System.IO.Path.Combine(System.Windows.Forms.Application.StartupPath, _installFile.Name), _entry.Name);
 							break;
 						case "core":
-							_installb.XMLFile = System.IO.Path.Combine(System.IO.Path.Combine(System.Windows.Forms.Application.StartupPath, "Update"), _entry.Name);
+							_installFile.XMLFile = System.IO.Path.Combine(System.IO.Path.Combine(System.Windows.Forms.Application.StartupPath, "Update"), _entry.Name);
 							break;
 					}
 
-					if (_installb.Name == "" || (!String.IsNullOrEmpty(_installb.XMLFile) && !IsInsideFolder(_installb.XMLFile, System.Windows.Forms.Application.StartupPath)))
+					if (_installFile.Name == "" || (!String.IsNullOrEmpty(_installFile.XMLFile) && !IsInsideFolder(_installFile.XMLFile, System.Windows.Forms.Application.StartupPath)))
 						File.Delete(_temp);
 					else
-						return _installb;
+						return _installFile;
 				}
 			}
 			return null;
