@@ -153,9 +153,9 @@ namespace Config
             {
                 // Read before Data is cleared, since the marker may be the only record that the
                 // item is a separator.
-                bool f = item.IsSeperator || item.Data.Count > 0 && item.Data[0].ToString() == "Seperator";
+                bool isSeperator = item.IsSeperator || item.Data.Count > 0 && item.Data[0].ToString() == "Seperator";
                 item.Data.Clear();
-                if (f)
+                if (isSeperator)
                 {
                     // Separators are shown as editable "{Empty}" rows. The marker keeps the fact
                     // until ClearData restores the flag.
