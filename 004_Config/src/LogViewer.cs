@@ -228,9 +228,9 @@ namespace Config
 
 		private void AddValueElement(string name, string value)
 		{
-			MenuItem items = new MenuItem(name);
-			items.Data.Add(value);
-			lstLogFiles.Items.Add(items);
+			MenuItem item = new MenuItem(name);
+			item.Data.Add(value);
+			lstLogFiles.Items.Add(item);
 		}
 
 		public override bool OnMessage(MelmeZo.Message.MSG msg)
