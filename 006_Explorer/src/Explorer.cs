@@ -317,21 +317,21 @@ namespace Explorer
 
             // Set when any child fails. The loops keep going so that every item gets a try, and
             // the method reports false at the end.
-            bool b = false;
+            bool failed = false;
 
             System.IO.DirectoryInfo di = new System.IO.DirectoryInfo(dir);
             foreach (System.IO.DirectoryInfo d in di.GetDirectories())
             {
-                if (!CopyDirectory(d.FullName, dst)) b = true;
+                if (!CopyDirectory(d.FullName, dst)) failed = true;
             }
 
             foreach (System.IO.FileInfo f in di.GetFiles())
             {
-                if (!CopyFile(f.FullName, dst)) b = true;
+                if (!CopyFile(f.FullName, dst)) failed = true;
             }
 
 
-            return !b;
+            return !failed;
         }
 
         /// <summary>
@@ -388,24 +388,24 @@ namespace Explorer
             if (!System.IO.Directory.Exists(dst))
                 if (!CreateDirectory(dst)) return false;
 
-            bool b = false;
+            bool failed = false;
 
             System.IO.DirectoryInfo di = new System.IO.DirectoryInfo(dir);
             foreach (System.IO.DirectoryInfo d in di.GetDirectories())
             {
-                if (!MoveDirectory(d.FullName, dst)) b = true;
+                if (!MoveDirectory(d.FullName, dst)) failed = true;
             }
 
             foreach (System.IO.FileInfo f in di.GetFiles())
             {
-                if (!MoveFile(f.FullName, dst)) b = true;
+                if (!MoveFile(f.FullName, dst)) failed = true;
             }
 
             // Once all the children have been moved, this removes the source tree. Where one
             // failed, the source keeps what is left and the method returns false.
-            if (!b && !DeleteDirectory(dir)) b = true;
+            if (!failed && !DeleteDirectory(dir)) failed = true;
 
-            return !b;
+            return !failed;
         }
 
         public void _Move()
