@@ -30,19 +30,19 @@ namespace MelmeZo
                 return null;
             else
             {
-                string Prefix;
-                string Postfix;
                 string Middle;
+                string Postfix;
+                string Prefix;
 
-                Prefix = s.TrimEnd('?', '.', ',', ' ', '{', '}', ':');
-                Postfix = s.Substring(Prefix.Length);
-                Prefix = Prefix.TrimStart('?', '.', ',', ' ', '{', '}', ':');
-                // Prefix now holds only the core text and Middle the leading punctuation. Postfix
-                // must be taken before this trim, while Prefix still ends where the core ends.
-                // Example: " {Name}: " gives Middle " {", core "Name" and Postfix "}: ".
-                Middle = s.Substring(0, s.Length - Prefix.Length - Postfix.Length);
+                Middle = s.TrimEnd('?', '.', ',', ' ', '{', '}', ':');
+                Postfix = s.Substring(Middle.Length);
+                Middle = Middle.TrimStart('?', '.', ',', ' ', '{', '}', ':');
+                // Middle now holds only the core text and Prefix the leading punctuation. Postfix
+                // must be taken before this trim, while Middle still ends where the core ends.
+                // Example: " {Name}: " gives Prefix " {", core "Name" and Postfix "}: ".
+                Prefix = s.Substring(0, s.Length - Middle.Length - Postfix.Length);
 
-                return Middle + lan.Value(Prefix) + Postfix;
+                return Prefix + lan.Value(Middle) + Postfix;
             }
         }
 
