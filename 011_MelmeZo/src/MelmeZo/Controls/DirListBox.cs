@@ -205,7 +205,6 @@ namespace MelmeZo.Controls
                 // "/home/user".
                 string baseDirectory = System.IO.Path.GetDirectoryName( System.Environment.GetFolderPath(
                     System.Environment.SpecialFolder.MyMusic ) );
-                string oldDir = baseDirectory;
 
                 // Null empties the list and raises DirectoryChanged without navigating.
                 if( tDir == null )
@@ -225,7 +224,7 @@ namespace MelmeZo.Controls
                     ( System.IO.Path.GetPathRoot( baseDirectory ) == System.IO.Path.GetPathRoot( tDir ) ) &&
                     !tDir.StartsWith( "/media/" ) ) //if it's not in the base dir and the base dir and the new dir are both /home but it's not the recordings then reset
                 {
-                    tDir = oldDir;
+                    tDir = baseDirectory;
                 }
 
 
