@@ -92,7 +92,7 @@ namespace MelmeZo.Controls
             this.SetStyle( ControlStyles.OptimizedDoubleBuffer, true );
 
             /* Init Events */
-            this.lstDir.Click += new System.EventHandler( Me_Click );
+            this.lstDir.Click += new System.EventHandler( lstDir_Click );
             this.lstDir.SelectedIndexChanged += new System.EventHandler(
                 lstDir_SelectedIndexChanged );
             // The inner list holds the focus, so its keys are passed on here; Tab stays a key of
@@ -327,7 +327,7 @@ namespace MelmeZo.Controls
         /// A click on a directory, or on the back entry, navigates. A click on a file raises the
         /// control's own Click. A click with no row selected does nothing.
         /// </summary>
-        private void Me_Click( object sender, EventArgs e ) {
+        private void lstDir_Click( object sender, EventArgs e ) {
             if( SelectedItem == null )
                 return;
             if( SelectionIsDirectory() )
