@@ -8,7 +8,7 @@ namespace MelmeZo.Controls
   public partial class ProgressBar : UserControl
   {
     private int miMaximum = 100;
-    private int miIndex = 33;
+    private int miValue = 33;
     private ContentAlignment mTextAlign = ContentAlignment.MiddleLeft;
 
 
@@ -48,9 +48,9 @@ namespace MelmeZo.Controls
     [Category("MelmeZo"), DefaultValue(33)]
     public int Value
     {
-      get { return miIndex; }
+      get { return miValue; }
       // Negative values are stored as 0; the value is not compared with Maximum here.
-      set { if (value < 0) value = 0; miIndex = value; Invalidate(); }
+      set { if (value < 0) value = 0; miValue = value; Invalidate(); }
     }
 
     [DesignerSerializationVisibility(DesignerSerializationVisibility.Visible)]
