@@ -284,7 +284,7 @@ namespace MelmeZo.Controls
 
         private void TextChange(object sender, List<object> actualPossibilities)
         {
-            ListBoxBackItem mtBackItem = null;
+            ListBoxBackItem listBoxBackItem = null;
             DirListBox.ElementBack backItem = null;
             int i=0;
 
@@ -292,7 +292,7 @@ namespace MelmeZo.Controls
             // does not match it.
             if (mItems.Count > 0 && mItems[0] is ListBoxBackItem)
             {
-                mtBackItem = (ListBoxBackItem)mItems[0];
+                listBoxBackItem = (ListBoxBackItem)mItems[0];
                 i = 1;
             }
             else if (mItems.Count > 0 && mItems[0] is DirListBox.ElementBack)
@@ -303,11 +303,11 @@ namespace MelmeZo.Controls
             // neue Übersicht ist dabei sich einzustellen
             mItems.AddRange(actualPossibilities);
 
-            if (mtBackItem != null)
+            if (listBoxBackItem != null)
             {
-                if (!mItems.Contains(mtBackItem))
+                if (!mItems.Contains(listBoxBackItem))
                 {
-                    mItems.Insert(0, mtBackItem);
+                    mItems.Insert(0, listBoxBackItem);
                 }
             }
             else if (backItem != null)
