@@ -400,7 +400,7 @@ namespace MelmeZo.Controls
             /// </summary>
             public override string ToString()
             {
-                return Font.Name.ToString();
+                return Font.Name;
             }
         }
     }
