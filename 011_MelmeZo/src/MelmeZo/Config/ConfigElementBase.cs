@@ -286,13 +286,13 @@ namespace MelmeZo.Config
 			else if (this.GetType() == typeof(BooleanConfigElement))
 			{
 				BooleanConfigElement cfg = (BooleanConfigElement)this;
-				string nextValue = "False";
+				string currentValue = "False";
 				if (cfg.Value == true)
 				{
-					nextValue = "True";
+					currentValue = "True";
 				}
 				// Anything the menu returns other than exactly "True" stores false.
-				cfg.Value = Forms.ContextMenu.Show(new string[]{"True", "False"}, nextValue) == "True";
+				cfg.Value = Forms.ContextMenu.Show(new string[]{"True", "False"}, currentValue) == "True";
 			}
 			else if (this.GetType() == typeof(IntegerConfigElement))
 			{
