@@ -201,35 +201,35 @@ namespace MelmeZo.Media
 
                                 if (oline.StartsWith("numid="))
                                 {
-                                    string[] koe = oline.Split(',');
-                                    foreach (string bar in koe)
+                                    string[] pairs = oline.Split(',');
+                                    foreach (string pair in pairs)
                                     {
-                                        string[] apples = bar.Split('=');
-                                        switch (apples[0])
+                                        string[] keyValue = pair.Split('=');
+                                        switch (keyValue[0])
                                         {
                                             case "numid":
                                                 // A "numid" key begins a new control; the lines that
                                                 // follow fill in this instance.
                                                 content = new Content(this);
-                                                content.ID = Convert.ToInt32(apples[1]);
+                                                content.ID = Convert.ToInt32(keyValue[1]);
                                                 break;
 
                                             case "iface":
                                                 break;
 
                                             case "name":
-                                                content.Name = apples[1].Trim(new char[] { '\n', ' ', '\'' });
+                                                content.Name = keyValue[1].Trim(new char[] { '\n', ' ', '\'' });
                                                 break;
                                         }
                                     }
                                 }
                                 else if (oline.StartsWith("type="))
                                 {
-                                    string[] koe = oline.Split(',');
-                                    foreach (string bar in koe)
+                                    string[] pairs = oline.Split(',');
+                                    foreach (string pair in pairs)
                                     {
-                                        string[] apples = bar.Split('=');
-                                        switch (apples[0])
+                                        string[] keyValue = pair.Split('=');
+                                        switch (keyValue[0])
                                         {
                                             case "type":
                                                 // Control types not in VALUE_TYPE fail to parse and
@@ -239,7 +239,7 @@ namespace MelmeZo.Media
                                                 // ignored.
                                                 try
                                                 {
-                                                    content.ValueType = (Content.VALUE_TYPE)Enum.Parse(typeof(Content.VALUE_TYPE), apples[1]);
+                                                    content.ValueType = (Content.VALUE_TYPE)Enum.Parse(typeof(Content.VALUE_TYPE), keyValue[1]);
                                                     mContents.Add(content);
                                                 }
                                                 catch { }
@@ -249,15 +249,15 @@ namespace MelmeZo.Media
                                                 break;
 
                                             case "min":
-                                                content.Min = Convert.ToInt32(apples[1]);
+                                                content.Min = Convert.ToInt32(keyValue[1]);
                                                 break;
 
                                             case "max":
-                                                content.Max = Convert.ToInt32(apples[1]);
+                                                content.Max = Convert.ToInt32(keyValue[1]);
                                                 break;
 
                                             case "step":
-                                                content.Step = Convert.ToInt32(apples[1]);
+                                                content.Step = Convert.ToInt32(keyValue[1]);
                                                 break;
 
                                             // The number after "values=" on the type line is a
@@ -280,23 +280,23 @@ namespace MelmeZo.Media
                                 {
                                     // Drops the 7 characters of "values=".
                                     oline = oline.Substring(7);
-                                    string[] koe = oline.Split(',');
-                                    foreach (object pen in koe)
+                                    string[] values = oline.Split(',');
+                                    foreach (object value in values)
                                     {
                                         switch (content.ValueType)
                                         {
                                             case Content.VALUE_TYPE.BOOLEAN:
                                                 // Any value other than "off" counts as true.
-                                                content.Values.Add(!pen.ToString().Equals("off"));
+                                                content.Values.Add(!value.ToString().Equals("off"));
                                                 break;
 
                                             case Content.VALUE_TYPE.INTEGER:
-                                                content.Values.Add(Convert.ToInt32(pen));
+                                                content.Values.Add(Convert.ToInt32(value));
                                                 break;
 
                                             case Content.VALUE_TYPE.ENUMERATED:
                                                 // Enumerated values are indexes into Items.
-                                                content.Values.Add(Convert.ToInt32(pen));
+                                                content.Values.Add(Convert.ToInt32(value));
                                                 break;
                                         }
                                     }
