@@ -64,9 +64,9 @@ namespace MelmeZo
             {
                 screenRect = Runtime.Form.Bounds;
                 Bitmap bitmapImage = new Bitmap((screenRect.Width + 1), (screenRect.Height + 1));
-                using (System.Drawing.Graphics theG = System.Drawing.Graphics.FromImage(bitmapImage))
+                using (System.Drawing.Graphics graphics = System.Drawing.Graphics.FromImage(bitmapImage))
                 {
-                    theG.CopyFromScreen(screenRect.Left, screenRect.Top, 0, 0, screenRect.Size);
+                    graphics.CopyFromScreen(screenRect.Left, screenRect.Top, 0, 0, screenRect.Size);
                 }
 
                 return bitmapImage;
