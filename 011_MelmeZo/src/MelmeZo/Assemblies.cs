@@ -70,7 +70,7 @@ namespace MelmeZo
 			}
 		}
 
-		static Assembly GetAssemby(string filename, bool LoadDirectly)
+		static Assembly GetAssembly(string filename, bool LoadDirectly)
 		{
 			try
 			{
@@ -103,7 +103,7 @@ namespace MelmeZo
 			{
 				try
 				{
-					Assembly assembly = GetAssemby(Filename, LoadDirectly);
+					Assembly assembly = GetAssembly(Filename, LoadDirectly);
 					if (assembly != null)
 					{
 						Type t, Basetype;
@@ -164,7 +164,7 @@ namespace MelmeZo
 
 		public static bool Unload(string AssemblyFile)
 		{
-			Assembly assembly = GetAssemby(AssemblyFile, false);
+			Assembly assembly = GetAssembly(AssemblyFile, false);
 			if (assembly != null)
 			{
 				Type t;
