@@ -156,7 +156,7 @@ namespace MelmeZo
 			FileInfo[] fis = di.GetFiles("*.dll");
 			for (int i = 0; i < fis.Length; i++)
 			{
-				fi = fis[i] as FileInfo;
+				fi = fis[i];
 				Unload(fi.FullName);
 			}
 			return true;
@@ -189,7 +189,7 @@ namespace MelmeZo
 			FileInfo[] fis = di.GetFiles("*.dll");
 			for (int i = 0; i < fis.Length; i++)
 			{
-				fi = fis[i] as FileInfo;
+				fi = fis[i];
 				Load(fi.FullName, LoadDirectly);
 			}
 			return true;
