@@ -410,8 +410,8 @@ namespace MelmeZo {
 			// The MelmeZoConfig setters apply the loaded values as they are read. Menu.Items only
 			// supplies the type to deserialize as. If the file is missing or not recognised, the
 			// current items stay.
-			object CMConfigObject=new MelmeZoConfig();
-			__DeSerializeObject(ref CMConfigObject, _GetPersonalFile("melmezo.xml"));
+			object ConfigObject=new MelmeZoConfig();
+			__DeSerializeObject(ref ConfigObject, _GetPersonalFile("melmezo.xml"));
 			object MenuObject=Menu.Items;
 			__DeSerializeObject(ref MenuObject, _GetPersonalFile("menu.xml"));
 			Menu.Items=(List<Menu.MenuItem>)MenuObject;
@@ -447,8 +447,8 @@ namespace MelmeZo {
 			// restored afterwards. Serialization errors are caught inside, so the restore always
 			// runs.
 			MelmeZo.Runtime.Form.FormBorderStyle=System.Windows.Forms.FormBorderStyle.FixedDialog;
-			object CMConfigObject=new MelmeZoConfig();
-			__SerializeObject(ref CMConfigObject, _GetPersonalFile("melmezo.xml"));
+			object ConfigObject=new MelmeZoConfig();
+			__SerializeObject(ref ConfigObject, _GetPersonalFile("melmezo.xml"));
 			MelmeZo.Runtime.Form.FormBorderStyle=borderstyle;
 		}
 
