@@ -541,7 +541,7 @@ namespace MelmeZo {
 			// example, if value holds A and B and the file holds B and C, only B changes, and C is
 			// ignored.
 			ConfigElementCollection readcontent=new ConfigElementCollection();
-			object myobj=(object)readcontent;
+			object myobj=readcontent;
 
 			if(!__DeSerializeObject(ref myobj, GetPersonalFile(SubFolder,FileName))) return false;
 
