@@ -170,9 +170,9 @@ namespace MelmeZo
             string[] fdirs = s.Split(char.Parse("/"));
 
             string tdir = "";
-            foreach (string sep in fdirs)
+            foreach (string folder in fdirs)
             {
-                tdir += sep + "/";
+                tdir += folder + "/";
                 if (!System.IO.Directory.Exists(tdir))
                 {
                     System.IO.Directory.CreateDirectory(tdir);
