@@ -246,15 +246,15 @@ namespace MelmeZo.Media
 			{
 				using (Bitmap bi = global::MelmeZo.Properties.Resources.dvbsearchb)
 				{
-					Bitmap[] i = new Bitmap[2];
-					i[0] = bi;
-					i[1] = ai;
+					Bitmap[] icons = new Bitmap[2];
+					icons[0] = bi;
+					icons[1] = ai;
 					int id = 0;
 					while (!mfSearchFinished)
 					{
-						// i[id = 1 - id] flips id between 0 and 1 on each pass, so the status icon
+						// icons[id = 1 - id] flips id between 0 and 1 on each pass, so the status icon
 						// alternates every 500 ms until the scan process exits.
-						Runtime.SetState(this, "DVBTSearch", true, i[id = 1 - id]);
+						Runtime.SetState(this, "DVBTSearch", true, icons[id = 1 - id]);
 						System.Threading.Thread.Sleep(500);
 					}
 					Runtime.DeleteState(this, "DVBTSearch");
