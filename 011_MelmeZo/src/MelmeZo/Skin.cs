@@ -1046,10 +1046,10 @@ namespace MelmeZo
             /// </summary>
             public static void Reload()
             {
-                // "used" holds components that stay in a region; "locked" holds components just
+                // "used" holds components that stay in a region; "displaced" holds components just
                 // removed from a region, which are closed below.
                 List<MelmeZo.Forms.Component> used = new List<Component>();
-                List<MelmeZo.Forms.Component> locked = new List<Component>();
+                List<MelmeZo.Forms.Component> displaced = new List<Component>();
 
                 foreach (KeyValuePair<string, Skin.Region> r in Skin.Current.Regions)
                 {
@@ -1061,7 +1061,7 @@ namespace MelmeZo
                         if ((reg.Component == null) || (reg.Component.IsDisposed) || (reg.ComponentName != reg.Component.GetType().FullName))
                         {
                             if (reg.Component != null)
-                                locked.Add(reg.Component);
+                                displaced.Add(reg.Component);
                             MelmeZo.Forms.Component comp = Components.GetComponent(reg.ComponentName) ;
                             comp.Parent = Runtime.Form;
                             comp.SetBounds(reg.Bounds.X,reg.Bounds.Y,reg.Bounds.Width,reg.Bounds.Height);
@@ -1081,7 +1081,7 @@ namespace MelmeZo
                     {
                         // An unknown or empty component name empties the region.
                         if (reg.Component != null)
-                            locked.Add(reg.Component);
+                            displaced.Add(reg.Component);
                         reg.Component = null;
                     }
 
@@ -1096,7 +1096,7 @@ namespace MelmeZo
                 {
                     if (!used.Contains(kvp.Value))
                     {
-                        if (locked.Contains(kvp.Value))
+                        if (displaced.Contains(kvp.Value))
                             kvp.Value.Close();
                         else
                         {
