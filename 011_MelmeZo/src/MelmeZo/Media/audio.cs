@@ -26,7 +26,7 @@ namespace MelmeZo.Media {
         /// True when AudioManager paused a player that was playing. It lets AudioManager's continue
         /// resume only what it paused itself.
         /// </summary>
-        bool mIsPausedFromAudioManger = false;
+        bool mIsPausedFromAudioManager = false;
 
         public Audio() {
             AudioManager.Add(this);
@@ -51,7 +51,7 @@ namespace MelmeZo.Media {
                 case Message.MESSAGES.AUDIO_PAUSE:
                     // Read before Pause so IsPaused still shows the state before this message; a
                     // player already paused by the user is not marked.
-                    if (msg.Sender.ToString() == "AUDIOMANAGER") mIsPausedFromAudioManger = !IsPaused;
+                    if (msg.Sender.ToString() == "AUDIOMANAGER") mIsPausedFromAudioManager = !IsPaused;
                     Pause();
                     break;
 
@@ -62,7 +62,7 @@ namespace MelmeZo.Media {
                 case Message.MESSAGES.AUDIO_CONTINUE:
                     // Continue requests from other senders always resume; AudioManager's resume
                     // only after its own pause.
-                    if (msg.Sender.ToString() != "AUDIOMANAGER" || mIsPausedFromAudioManger) Continue();
+                    if (msg.Sender.ToString() != "AUDIOMANAGER" || mIsPausedFromAudioManager) Continue();
                     break;
 
                 case Message.MESSAGES.AUDIO_FAST_BACK:
