@@ -46,7 +46,7 @@ namespace MelmeZo.Media
                         miLastVolume = CurrentPlayer.Volume;
                         // Integer division quarters the volume while the master player is set,
                         // e.g. 50 becomes 12.
-                        CurrentPlayer.Volume=Convert.ToInt32(CurrentPlayer.Volume / 4);
+                        CurrentPlayer.Volume=CurrentPlayer.Volume / 4;
                     }
                 }
                 else if (value == null)
