@@ -811,21 +811,21 @@ namespace BMWIBus
 
         public static byte[] ConvertStringToIBusMessage(string msg)
         {
-            string[] s = msg.Split(char.Parse(" "));
+            string[] codes = msg.Split(char.Parse(" "));
 
             string err = "";
             List<byte> lst = new List<byte>();
 
-            foreach (string b in s)
+            foreach (string s in codes)
             {
                 try
                 {
-                    byte b2 = Convert.ToByte(int.Parse(b, System.Globalization.NumberStyles.HexNumber));
-                    lst.Add(b2);
+                    byte b = Convert.ToByte(int.Parse(s, System.Globalization.NumberStyles.HexNumber));
+                    lst.Add(b);
                 }
                 catch (Exception e)
                 {
-                    err = err + b + ":" + e.Message + "\n";
+                    err = err + s + ":" + e.Message + "\n";
                 }
             }
 
