@@ -56,10 +56,10 @@ namespace Controls
       if (Current != null)
       {
         //including back item
-        MenuItem parentItem = new MenuItem(MENUITEM_TYP.BACK);
-        parentItem.ParentItem = Current.ParentItem;
-        parentItem.Tag = Current;
-        lstMain.Items.Add(parentItem);
+        MenuItem backItem = new MenuItem(MENUITEM_TYP.BACK);
+        backItem.ParentItem = Current.ParentItem;
+        backItem.Tag = Current;
+        lstMain.Items.Add(backItem);
         
         lstMain.Items.AddRange(Current.Items.ToArray());
       }
