@@ -215,8 +215,8 @@ namespace Controls
         return;
       
       base.OnPaint(e);
-      using (Pen dark = new Pen(Color.AntiqueWhite, 2))
-      using (Pen light = new Pen(Color.FromArgb(255, 150, 150, 150), 2))
+      using (Pen light = new Pen(Color.AntiqueWhite, 2))
+      using (Pen dark = new Pen(Color.FromArgb(255, 150, 150, 150), 2))
       using (SolidBrush back = new SolidBrush(Skin.Current.Color[Skin.ColorTyp.BACK]))
         for (int i = 0; i < 4; i++)
         {
@@ -237,18 +237,18 @@ namespace Controls
           if (System.Environment.OSVersion.Platform == PlatformID.Unix)
           {
             e.Graphics.FillRectangle(back, rc);
-            e.Graphics.DrawLine(dark, rc.Left-2,rc.Top-1, rc.Right+1,rc.Top-1);
-            e.Graphics.DrawLine(light, rc.Right,rc.Top, rc.Right,rc.Bottom+1);
-            e.Graphics.DrawLine(light,rc.Left-1,rc.Top, rc.Left-1,rc.Bottom+1);
-            e.Graphics.DrawLine(light,rc.Left,rc.Bottom, rc.Right+1,rc.Bottom);
+            e.Graphics.DrawLine(light, rc.Left-2,rc.Top-1, rc.Right+1,rc.Top-1);
+            e.Graphics.DrawLine(dark, rc.Right,rc.Top, rc.Right,rc.Bottom+1);
+            e.Graphics.DrawLine(dark,rc.Left-1,rc.Top, rc.Left-1,rc.Bottom+1);
+            e.Graphics.DrawLine(dark,rc.Left,rc.Bottom, rc.Right+1,rc.Bottom);
           }
           else
           {
             e.Graphics.FillRectangle(back, rc);
-            e.Graphics.DrawLine(dark, rc.Left - 2, rc.Top - 1, rc.Right + 2, rc.Top - 1);
-            e.Graphics.DrawLine(light, rc.Right+1, rc.Top, rc.Right+1, rc.Bottom+2);
-            e.Graphics.DrawLine(light, rc.Left - 1, rc.Top, rc.Left - 1, rc.Bottom + 2);
-            e.Graphics.DrawLine(light, rc.Left, rc.Bottom + 1, rc.Right + 2, rc.Bottom + 1);
+            e.Graphics.DrawLine(light, rc.Left - 2, rc.Top - 1, rc.Right + 2, rc.Top - 1);
+            e.Graphics.DrawLine(dark, rc.Right+1, rc.Top, rc.Right+1, rc.Bottom+2);
+            e.Graphics.DrawLine(dark, rc.Left - 1, rc.Top, rc.Left - 1, rc.Bottom + 2);
+            e.Graphics.DrawLine(dark, rc.Left, rc.Bottom + 1, rc.Right + 2, rc.Bottom + 1);
           }
         }
     }
