@@ -322,7 +322,7 @@ namespace Controls
                     Rectangle bar = new Rectangle(ClientRectangle.Right - SCROLLBAR_WIDTH, 0, SCROLLBAR_WIDTH, ClientRectangle.Height);
                     g.DrawRectangle(line, bar.X + 4, bar.Y + 1, bar.Width - 6, bar.Height - 3);
                     float thumbHeight = Math.Max(8f, (float)bar.Height * PageSize / Items.Count);
-                    float thumbTop = (float)(bar.Height - thumbHeight) * miTopIndex / (Items.Count - PageSize);
+                    float thumbTop = (bar.Height - thumbHeight) * miTopIndex / (Items.Count - PageSize);
                     g.FillRectangle(high, bar.X + 6, bar.Y + thumbTop + 3, bar.Width - 10, thumbHeight - 6);
                 }
             }
