@@ -144,7 +144,7 @@ namespace PrireVia
         }
 
         item = (MelmeZo.Controls.ListBox.FontListItem)MelmeZo.Forms.ContextMenu.Show(lff.ToArray(), item);
-        FontFamily = item.Font.FontFamily.Name.ToString();
+        FontFamily = item.Font.FontFamily.Name;
       }
 
     }
