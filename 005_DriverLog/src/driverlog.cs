@@ -209,10 +209,10 @@ namespace DriverLog
             const double pi = Math.PI;
             const double eradius = 6378.13720703125;
 
-            Latitude = Latitude * pi / (double)180;
-            Longitude = Longitude * pi / (double)180;
-            double Latitude2 = Latitude1 * pi / (double)180;
-            double Longitude2 = Longitude1 * pi / (double)180;
+            Latitude = Latitude * pi / 180;
+            Longitude = Longitude * pi / 180;
+            double Latitude2 = Latitude1 * pi / 180;
+            double Longitude2 = Longitude1 * pi / 180;
             // Spherical law of cosines, giving kilometres because eradius is in km. Math.Min caps
             // the cosine at 1, because rounding for two equal points can push it just above 1, and
             // Acos would then return NaN and poison the running total. For example, one degree of
