@@ -32,7 +32,7 @@ namespace Clock
 
             Rectangle _rect = this.ClientRectangle;			
 			_rect.Inflate(0, -4);	
-            e.Graphics.DrawString(Convert.ToString(DateTime.Now.ToShortDateString()), Skin.Current.ScaledFont(Skin.FontStyle.FORM, _rect), new SolidBrush(Skin.Current.Color[Skin.ColorTyp.TEXTCOLOR]), this.ClientRectangle, _stringFormat);
+            e.Graphics.DrawString(DateTime.Now.ToShortDateString(), Skin.Current.ScaledFont(Skin.FontStyle.FORM, _rect), new SolidBrush(Skin.Current.Color[Skin.ColorTyp.TEXTCOLOR]), this.ClientRectangle, _stringFormat);
         }
     }
 }

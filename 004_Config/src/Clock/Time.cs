@@ -33,7 +33,7 @@ namespace Clock
 			// laid out in the full client area.
 			_rect.Inflate(0, -4);			
 			Font _font = Skin.Current.ScaledFont(Skin.FontStyle.FORM, _rect);
-			e.Graphics.DrawString(Convert.ToString(DateTime.Now.ToShortTimeString()), Skin.Current.ScaledFont(Skin.FontStyle.FORM, _rect), new SolidBrush(Skin.Current.Color[Skin.ColorTyp.TEXTCOLOR]), this.ClientRectangle, _stringFormat);
+			e.Graphics.DrawString(DateTime.Now.ToShortTimeString(), Skin.Current.ScaledFont(Skin.FontStyle.FORM, _rect), new SolidBrush(Skin.Current.Color[Skin.ColorTyp.TEXTCOLOR]), this.ClientRectangle, _stringFormat);
 		}
 	}
 }
