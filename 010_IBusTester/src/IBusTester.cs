@@ -105,7 +105,7 @@ namespace IBusTester
       }
     }
 
-    private Logging mLoggin = new Logging();
+    private Logging mLogging = new Logging();
     // The lines' state last reported by the bus component, which the icons show.
     private bool mDTR = false;
     private bool mRTS = false;
@@ -168,7 +168,7 @@ namespace IBusTester
     {
       // While logging is on, closing only hides the component so messages keep being recorded.
       // Ignore settings are saved only on a real close.
-      if ( Visible && mLoggin.Status )
+      if ( Visible && mLogging.Status )
       {
         Hide();
         return;
@@ -230,7 +230,7 @@ namespace IBusTester
     {
       lstConfig.Items.Clear();
       lstConfig.Items.Add( new ListBox.ListBoxItem( "List" ) );
-      lstConfig.Items.Add( mLoggin );
+      lstConfig.Items.Add( mLogging );
       lstConfig.Items.Add( new ListBox.ListBoxItem( "Ignore Sender" ) );
       lstConfig.Items.Add( new ListBox.ListBoxItem( "Ignore Receiver" ) );
       lstConfig.Items.Add( new ListBox.ListBoxItem( "Serial Port" ) );
@@ -415,7 +415,7 @@ namespace IBusTester
         if ( code.CTS != null ) picCTS.BackgroundImage = code.CTS.Value ? Properties.Resources.plug : Properties.Resources.delete2;
 
         // A reply with the lines' state only carries no frame, so it adds no row.
-        if ( mLoggin.Status && code.CodeString != null )
+        if ( mLogging.Status && code.CodeString != null )
         {
           String CodeString = code.CodeString != null ? code.CodeString : "";
           String Sender = code.DataSender != null ? code.DataSender : "";
