@@ -133,7 +133,6 @@ namespace IBusTester
       PostMessage( new MSG_CODE() { State = MSG.STATE.ENABLE, Receiver = "BMWIBus.IBus" } );
       base.OnLoaded( e );
 
-      List<String> list = new List<String>();
       String[] names = (String[])Config["SENDER"].Value;
 
       if ( names != null )
@@ -420,7 +419,6 @@ namespace IBusTester
           String CodeString = code.CodeString != null ? code.CodeString : "";
           String Sender = code.DataSender != null ? code.DataSender : "";
           String Receiver = code.DataReceiver != null ? code.DataReceiver : "";
-          String Data = code.Data != null ? code.Data : "";
           // Filters match on the display name, so DataSender and DataReceiver must carry the same
           // text as the device list. Receiver filters are checked before sender filters, and a hit
           // on either drops the row from both the list and the export buffers.
