@@ -20,7 +20,6 @@ namespace Clock {
             // Shrinks the height by 8 pixels, 4 at the top and 4 at the bottom, only to size the
             // font: a 40 px control gets text sized for 32 px.
             myClient.Inflate(0, -4);
-            Font myFont = MelmeZo.Skin.Current.ScaledFont(MelmeZo.Skin.FontStyle.Normal, myClient);
             // The text is still drawn in the full ClientRectangle, not the shrunk one.
             using (SolidBrush brush = new SolidBrush(MelmeZo.Skin.Current.Color[MelmeZo.Skin.ColorTyp.Text]))
                 e.Graphics.DrawString(DateTime.Now.ToShortTimeString(), MelmeZo.Skin.Current.ScaledFont(MelmeZo.Skin.FontStyle.Normal, myClient), brush, this.ClientRectangle, format);
