@@ -263,8 +263,8 @@ namespace GPSLog
             {
                 // The stop marker reuses the last recorded point, not a new fix, and gets the
                 // current time as its key.
-                string tTemp = this.mtGPS[this.mtGPS.Count - 1];
-                string[] tCoord = tTemp.Split(',');
+                string tLastPoint = this.mtGPS[this.mtGPS.Count - 1];
+                string[] tCoord = tLastPoint.Split(',');
                 // The pieces are already strings, so the numeric format leaves them as they are.
                 // The latitude piece loses the space that followed the comma.
                 this.mtMarker.Add(new MelmeZo.Config.StringDictionaryConfigElement.ValueItem(DateTime.Now.ToString("u"), string.Format(CultureInfo.InvariantCulture,"{0:##.########}, {1:##.########},0",tCoord[0], tCoord[1].Trim())));
