@@ -28,7 +28,7 @@ namespace SpaceNavigator
         /// This starts at construction time, so the first sensor event after that passes the delay
         /// check.
         /// </summary>
-        private DateTime mtsLastCommand = DateTime.Now;
+        private DateTime mtsNextCommand = DateTime.Now;
 
         public spacenavigator()
         {
@@ -229,53 +229,53 @@ namespace SpaceNavigator
             int iRotLeftRight = (int)(oSensor.Rotation.Angle * oSensor.Rotation.Y);
             int iLeftRight = (int)(oSensor.Rotation.Angle * oSensor.Rotation.Z);
 
-                // mtsLastCommand holds the earliest time the next command may be sent. Every
+                // mtsNextCommand holds the earliest time the next command may be sent. Every
                 // branch moves it to now plus the delay, so at most one command goes out per
                 // delay. For example, with a delay of 300 and a command at 12:00:00.000, input is
                 // ignored until after 12:00:00.300.
-                if (mtsLastCommand < DateTime.Now)
+                if (mtsNextCommand < DateTime.Now)
                 {
                     // The else-if order sets the priority: forward/back tilt first, then rotation,
                     // then left/right tilt, then push/pull. Only the first axis over its threshold
                     // sends a command for each event.
-                    if (iUpDown > iThresholdUD && mtsLastCommand < DateTime.Now)
+                    if (iUpDown > iThresholdUD && mtsNextCommand < DateTime.Now)
                     {
-                        mtsLastCommand = DateTime.Now.AddMilliseconds(dDelay);
+                        mtsNextCommand = DateTime.Now.AddMilliseconds(dDelay);
                         processInput(sCtrlDown);
                     }
-                    else if (iUpDown < (-1 * iThresholdUD) && mtsLastCommand < DateTime.Now)
+                    else if (iUpDown < (-1 * iThresholdUD) && mtsNextCommand < DateTime.Now)
                     {
-                        mtsLastCommand = DateTime.Now.AddMilliseconds(dDelay);
+                        mtsNextCommand = DateTime.Now.AddMilliseconds(dDelay);
                         processInput(sCtrlUp);
                     }
-                    else if (iRotLeftRight > iThresholdRotLR && mtsLastCommand < DateTime.Now)
+                    else if (iRotLeftRight > iThresholdRotLR && mtsNextCommand < DateTime.Now)
                     {
-                        mtsLastCommand = DateTime.Now.AddMilliseconds(dDelay);
+                        mtsNextCommand = DateTime.Now.AddMilliseconds(dDelay);
                         processInput(sCtrlRotRight);
                     }
-                    else if (iRotLeftRight < (-1 * iThresholdRotLR) && mtsLastCommand < DateTime.Now)
+                    else if (iRotLeftRight < (-1 * iThresholdRotLR) && mtsNextCommand < DateTime.Now)
                     {
-                        mtsLastCommand = DateTime.Now.AddMilliseconds(dDelay);
+                        mtsNextCommand = DateTime.Now.AddMilliseconds(dDelay);
                         processInput(sCtrlRotLeft);
                     }
-                    else if (iLeftRight > iThresholdLR && mtsLastCommand < DateTime.Now)
+                    else if (iLeftRight > iThresholdLR && mtsNextCommand < DateTime.Now)
                     {
-                        mtsLastCommand = DateTime.Now.AddMilliseconds(dDelay);
+                        mtsNextCommand = DateTime.Now.AddMilliseconds(dDelay);
                         processInput(sCtrlLeft);
                     }
-                    else if (iLeftRight < (-1 * iThresholdLR) && mtsLastCommand < DateTime.Now)
+                    else if (iLeftRight < (-1 * iThresholdLR) && mtsNextCommand < DateTime.Now)
                     {
-                        mtsLastCommand = DateTime.Now.AddMilliseconds(dDelay);
+                        mtsNextCommand = DateTime.Now.AddMilliseconds(dDelay);
                         processInput(sCtrlRight);
                     }
-                    else if (iPushPull > iThresholdPP && mtsLastCommand < DateTime.Now)
+                    else if (iPushPull > iThresholdPP && mtsNextCommand < DateTime.Now)
                     {
-                        mtsLastCommand = DateTime.Now.AddMilliseconds(dDelay);
+                        mtsNextCommand = DateTime.Now.AddMilliseconds(dDelay);
                         processInput(sCtrlPull);
                     }
-                    else if (iPushPull < (-1 * iThresholdPP) && mtsLastCommand < DateTime.Now)
+                    else if (iPushPull < (-1 * iThresholdPP) && mtsNextCommand < DateTime.Now)
                     {
-                        mtsLastCommand = DateTime.Now.AddMilliseconds(dDelay);
+                        mtsNextCommand = DateTime.Now.AddMilliseconds(dDelay);
                         processInput(sCtrlPush);
                     }
 
