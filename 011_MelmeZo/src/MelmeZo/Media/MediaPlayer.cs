@@ -88,7 +88,7 @@ namespace MelmeZo.Media
             // Handlers run later on the UI thread through BeginInvoke; nothing is queued once the
             // form is disposing or gone, since BeginInvoke would throw then.
             if (Runtime.Form != null && !Runtime.Form.Disposing && !Runtime.Form.IsDisposed && OnAudioChanged != null)
-                Runtime.Form.BeginInvoke((EventHandler)OnAudioChanged, this, new EventArgs());
+                Runtime.Form.BeginInvoke(OnAudioChanged, this, new EventArgs());
         }
         
         protected MediaPlayer()
