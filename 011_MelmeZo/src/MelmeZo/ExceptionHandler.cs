@@ -139,7 +139,7 @@ namespace MelmeZo
             {
                 XmlNode xmlTargetSite = AddXMLInformation(File, Element, "TargetSite", "");
                 MethodBase CallingMethod = Ex.TargetSite;
-                AddXMLInformation(File, xmlTargetSite, "Name", CallingMethod.Name.ToString());
+                AddXMLInformation(File, xmlTargetSite, "Name", CallingMethod.Name);
                 AddXMLInformation(File, xmlTargetSite, "CallingConvention", CallingMethod.CallingConvention.ToString());
                 AddXMLInformation(File, xmlTargetSite, "DeclaringType", CallingMethod.DeclaringType.ToString());
                 AddXMLInformation(File, xmlTargetSite, "IsAbstract", CallingMethod.IsAbstract.ToString());
