@@ -274,7 +274,7 @@ namespace MelmeZo.Media
                                     // Keeps the text between the first and last quote, e.g. "Item
                                     // #0 'Mic'" gives Mic. List position is what stored enum
                                     // values index into.
-                                    content.Items.Add(System.Text.RegularExpressions.Regex.Match(oline, "'.+'").Value.ToString().Trim(new char[] { '\'' }));
+                                    content.Items.Add(System.Text.RegularExpressions.Regex.Match(oline, "'.+'").Value.Trim(new char[] { '\'' }));
                                 }
                                 else if (oline.StartsWith("values="))
                                 {
