@@ -107,7 +107,6 @@ namespace MelmeZo
 					if (assembly != null)
 					{
 						Type t, Basetype;
-						Component c;
 						Type[] types = assembly.GetTypes();
 						for (int i = 0; i < types.Length; i++)
 						{
@@ -125,7 +124,7 @@ namespace MelmeZo
 									if (t.GetInterface(typeof(AutoStart).FullName) != null)
 									{
 										// Das Objekt erstellen
-										c = Components.GetComponent(t.FullName);
+										Components.GetComponent(t.FullName);
 									}
 								}
 							}
