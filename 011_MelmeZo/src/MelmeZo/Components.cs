@@ -87,9 +87,9 @@ namespace MelmeZo
             return mLoadedComponent[ComponentFullName];
         }
         
-        public static void Add(string AssemblyPath, string AssemblyName, Type type)
+        public static void Add(string AssemblyPath, string ComponentFullName, Type type)
         {
-            mComponents.Add(AssemblyName, new ComponentInfo(type, AssemblyPath));
+            mComponents.Add(ComponentFullName, new ComponentInfo(type, AssemblyPath));
         }
         /// <summary>  
         /// 컴포넌트를 호출합니다 (닫혀있던 컴포넌트는 셋팅을 자동으로 읽어옵니다.)

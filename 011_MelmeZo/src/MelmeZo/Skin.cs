@@ -883,10 +883,10 @@ namespace MelmeZo
                 rvalue.Add(kvp.Key, kvp.Value.Type);
             return rvalue;
         }
-        public static void Add(string AssemblyFile, string AssemblyName, Type type)
+        public static void Add(string AssemblyFile, string SkinFullName, Type type)
         {
             // The name is the dictionary key, so registering the same name twice throws.
-            mSkins.Add(AssemblyName, new SkinInfo(type, AssemblyFile));
+            mSkins.Add(SkinFullName, new SkinInfo(type, AssemblyFile));
         }
         public static Skin GetSkin(string SkinFullName)
         {
