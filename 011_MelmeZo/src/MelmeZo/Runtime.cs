@@ -634,10 +634,10 @@ namespace MelmeZo {
 		/// Returns the user's MelmeZo-Directory (\Documents And Settings\%Username%\Application Data\MelmeZo)
 		/// </summary>
 		internal static string _GetPersonalPath() {
-			string _mydocpath=System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData);
+			string _appdatapath=System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData);
 			// The folder name is lower case. On case-sensitive file systems this exact spelling is
 			// what gets used.
-			return Path.Combine(_mydocpath, "melmezo");
+			return Path.Combine(_appdatapath, "melmezo");
 		}
 
 		/// <summary>
