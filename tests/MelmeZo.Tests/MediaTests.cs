@@ -83,7 +83,9 @@ public class MediaTests : IDisposable
 		string wav = Wav(6, 44100), pipe = Path.Combine(Dir, "out.pcm");
 		File.Delete(pipe);
 		Process.Start("mkfifo", pipe).WaitForExit();
-		Runtime.PlayerParams = "-nolirc -ao pcm:file=" + pipe;
+		// With softvol's maximum at 100%, the player's volume 100 is the tone's own level, whether
+		// its first volume command arrives before or after the first second is played.
+		Runtime.PlayerParams = "-nolirc -softvol -softvol-max 100 -ao pcm:file=" + pipe;
 		TestRuntime.Run(() => play(wav));
 		Task<byte[]> read = Task.Run(() =>
 		{
