@@ -615,13 +615,14 @@ namespace BMWIBus
 
         #region SerialPort Methods
         /// <summary>
-        /// Only sets the flag; the thread notices it on its next loop check and closes the port
-        /// itself.
+        /// Sets the flag and waits for the thread, which notices it on its next loop check and
+        /// closes the port itself.
         /// </summary>
         public static void Close()
         {
             MelmeZo.Environment.Log("Closing");
             mfClosing = true;
+            if (mThread != null) mThread.Join();
         }
 
 

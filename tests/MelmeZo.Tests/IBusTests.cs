@@ -115,6 +115,18 @@ public class IBusTests
 	}
 
 	[Fact]
+	public void CloseReturnsOnlyOnceTheBusThreadHasEnded()
+	{
+		// Environment.Exit after the crash screen hangs on a thread still in the port's read.
+		ibusinterface.AutoSearchSerialPort = false;
+		ibusinterface.Open("/dev/ttyMelmeZoNone");
+		System.Threading.Thread bus = (System.Threading.Thread)typeof(ibusinterface).GetField("mThread", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+		System.Threading.Thread.Sleep(300);    // the port fails to open, and the thread sleeps a second before the next try
+		TestRuntime.Run(() => ibusinterface.Close());
+		Assert.False(bus.IsAlive);
+	}
+
+	[Fact]
 	public void TesterLogsFramesNewestFirstButNotThoseOfAnIgnoredSender()
 	{
 		MelmeZo.Forms.Component tester = TestRuntime.Run(() => Components.Load("IBusTester.IBusTester", false));
