@@ -349,8 +349,6 @@ namespace BMWIBus
                 if (mThread.IsAlive)
                 {
                     Close();
-                    // The old thread must see the flag before it is cleared for the new one.
-                    mThread.Join();
                 }                
             }
 
